@@ -1,0 +1,24 @@
+namespace DalnoVel
+{
+    /// <summary>
+    /// SCount is a string and must be parsed before any arithmetic.
+    /// </summary>
+    public class HtmlSearchaInfo
+    {
+        private string  stxt=string.Empty;
+        private string scount=string.Empty ;
+      
+
+        public string STxt
+        {
+            get { return stxt; }
+            set { stxt = value; }
+        }
+        public string SCount
+        {
+            get { return scount; }
+            set { scount = value; }
+        }
+       
+    }
+}
