@@ -32,7 +32,7 @@ namespace DalnoVel
                 // for beside whichever assembly reads this property, not necessarily beside this
                 // one.
                 string asmPath = Assembly.GetCallingAssembly().GetName().CodeBase;
-                FileInfo asmFileInfo = new System.IO.FileInfo(asmPath);
+                FileInfo asmFileInfo = new System.IO.FileInfo(new Uri(asmPath).LocalPath);
                 string asmFolderPath = asmFileInfo.DirectoryName;
                 string xmlFileName = asmFolderPath + @"\config.xml";
                 XmlDocument xmldoc = new XmlDocument();

@@ -93,7 +93,7 @@ namespace DalnoVel
                                 // Encoding comes before the replacements, so the inserted <br />
                                 // is not escaped. For example, "a  b\r\nc" becomes
                                 // "a&nbsp;&nbsp;b<br />c".
-                                sb.Append(HtmlEncode(cItem.TXT).Replace("\r\n", "<br />").Replace(" ", "&nbsp;"));
+                                sb.Append(HtmlEncode(cItem.TXT).Replace(" ", "&nbsp;").Replace("\r\n", "<br />"));
                             }
                             sb.Append("</a>");
                         }
@@ -103,11 +103,11 @@ namespace DalnoVel
                         }
                         else
                         {
-                            sb.Append(HtmlEncode(cItem.TXT).Replace("\r\n", "<br />").Replace(" ", "&nbsp;"));
+                            sb.Append(HtmlEncode(cItem.TXT).Replace(" ", "&nbsp;").Replace("\r\n", "<br />"));
                         }
                         break;
                     case 0://文本
-                        sb.Append(HtmlEncode(cItem.TXT).Replace("\r\n", "<br />").Replace(" ", "&nbsp;"));
+                        sb.Append(HtmlEncode(cItem.TXT).Replace(" ", "&nbsp;").Replace("\r\n", "<br />"));
                         break;
                     case 1://超链接
                         // Link text keeps its line breaks but not runs of spaces.
