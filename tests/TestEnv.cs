@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Xml;
 using Xunit;
 
@@ -14,6 +16,38 @@ namespace Tests
     static class TestEnv
     {
         public static string Dir = Path.GetDirectoryName(new Uri(typeof(TestEnv).Assembly.CodeBase).LocalPath);
+
+        static ZendenexServer.Server service;
+
+        /// <summary>The service stand-in on a free loopback port, started once for the run.</summary>
+        public static ZendenexServer.Server Service
+        {
+            get
+            {
+                if (service == null)
+                    service = ZendenexServer.Server.Start(FreePort());
+                return service;
+            }
+        }
+
+        public static int FreePort()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return port;
+        }
+
+        /// <summary>config.xml pointing at the stand-in, a clean registry key, and a login if a user is given.</summary>
+        public static DalnoVel.API Connect(string user = null, string password = null)
+        {
+            WriteConfig("apiHeadURL", Service.BaseUrl);
+            ClearRegistry();
+            if (user != null)
+                DalnoVel.Registry.WriteLoginStr(new DalnoVel.API().ReturnLoginInfo("U=" + user + "&P=" + password + "&").LoginStr);
+            return new DalnoVel.API();
+        }
 
         public static void WriteConfig(params string[] keyValues)
         {

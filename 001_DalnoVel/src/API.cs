@@ -49,6 +49,7 @@ namespace DalnoVel
         }
         public string CacheFile = "";        //缓存文件
         public int CacheTime = 5;        //5分钟缓存
+        public int CurrentPage = 1;      //ZIDList分页
         private string SCID = "";
         /// <summary>
         /// Reads the identity values from app settings and builds the suffix that every request URL
@@ -197,13 +198,13 @@ namespace DalnoVel
             }
         }
         /// <summary>
-        /// Uncached variant with no ZID filter.
+        /// Uncached variant with no ZID filter; it asks for page CurrentPage.
         /// </summary>
         public ZIDListInfo ReturnZIDList(int getAll)
         {
             try
             {
-                string APIStr = apiURL + "/content/ZIDList.xml?OrgSort=1&GetAll=" + getAll + AddParam;
+                string APIStr = apiURL + "/content/ZIDList.xml?OrgSort=1&GetAll=" + getAll + "&CurrentPage=" + CurrentPage + AddParam;
                 using (WebIF myClient = new WebIF(APIStr))
                 {
                     Content MyA = new Content();
