@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Xml;
 using Xunit;
 
@@ -66,6 +67,27 @@ namespace Tests
                 add.SetAttribute("value", keyValues[i + 1]);
             }
             doc.Save(Path.Combine(Dir, "config.xml"));
+        }
+
+        [DllImport("libc")] static extern int dup(int fd);
+        [DllImport("libc")] static extern int dup2(int fd, int to);
+        [DllImport("libc")] static extern int open(string path, int flags);
+        [DllImport("libc")] static extern int close(int fd);
+
+        /// <summary>What native code writes on standard error while the action runs.</summary>
+        public static string NativeStderr(Action action)
+        {
+            string file = Path.GetTempFileName();
+            int saved = dup(2), fd = open(file, 1);
+            dup2(fd, 2);
+            close(fd);
+            try { action(); }
+            finally
+            {
+                dup2(saved, 2);
+                close(saved);
+            }
+            return File.ReadAllText(file);
         }
 
         public static void ClearRegistry()

@@ -19,6 +19,7 @@ namespace DalnoVel
         IntPtr bArray,
         ProcessInfo oProc);
 
+        [StructLayout(LayoutKind.Sequential)]
         public class ProcessInfo
         {
             public int hProcess;
