@@ -8,7 +8,7 @@ using OpenNETCF.Windows.Forms;
 namespace CalraRel
 {
 	/// <summary>
-	/// Builds either a read-only signed-in view or a login form, chosen by whether a login string
+	/// Builds a query form from an ApiFormInfo (type 1), or a read-only signed-in view or a login form, chosen by whether a login string
 	/// was passed to the constructor.
 	/// </summary>
 	class FormPanel:Panel
@@ -61,10 +61,19 @@ namespace CalraRel
 			controlWidth = width-marginLeft-marginRight;
 		}
 
+		/// <summary>
+		/// 查询表单（类型1）：按apiFormInfo中的输入项生成控件
+		/// </summary>
+		public FormPanel(int width, int height, ApiFormInfo apiFormInfo, int ZID) : this(width, height, 1, string.Empty)
+		{
+			_apiFormInfo = apiFormInfo;
+			_ZID = ZID;
+		}
+
 
 		#region 动态生成控件方法
 		/// <summary>
-		/// Clears and rebuilds the controls on every call. Only form type 0 adds any controls.
+		/// Clears and rebuilds the controls on every call. Only form types 0 and 1 add controls.
 		/// isload becomes true only if no exception was thrown, so a failed load leaves combo
 		/// cascading switched off.
 		/// </summary>
@@ -169,6 +178,21 @@ namespace CalraRel
 							btnSubmit.Text = "登陆";
 							btnSubmit.Tag = "login";
 							break;
+						case 1:
+							lblTitle.Text = _apiFormInfo.Title;
+							lblTitle.Location = new Point(marginRight, marginTop);
+							lblTitle.Width = controlWidth;
+							Controls.Add(lblTitle);
+							this.y = lblTitle.Bottom;
+							LoadFormControls(_apiFormInfo.ApiFormShowList.Count, false);
+
+							//提交按钮
+							btnSubmit.Text = "提交";
+							btnSubmit.Location = new Point(marginLeft, this.y + marginTop);
+							btnSubmit.Width = controlWidth;
+							btnSubmit.Click += new EventHandler(btn_Click);
+							Controls.Add(btnSubmit);
+							break;
 					}
 				}
 
@@ -180,6 +204,11 @@ namespace CalraRel
 			}
 			isload = true;
 		}
+		/// <summary>
+		/// Lays out the form's items from y down: each gets its description as a label, then a text
+		/// box (TEXTBOX, TEXTAREA, PASSWORD) or a combo box (SELECT, RADIO) named by its ID. A combo
+		/// lists its SItems, or its catalog through OnGetCata when it has a CataLogID.
+		/// </summary>
 		void LoadFormControls(int controlCount,bool isAllLabel)
 		{
 			if (controlCount > 0)
@@ -187,7 +216,49 @@ namespace CalraRel
 				for (int i = 0; i < controlCount; i++)
 				{
 					Label lbl = new Label();
+					ApiFormShow item = _apiFormInfo.ApiFormShowList[i];
+					lbl.Text = item.Description;
+					lbl.Location = new Point(marginLeft, y);
+					lbl.Width = controlWidth;
+					Controls.Add(lbl);
+					y = lbl.Bottom;
 
+					Control input;
+					ApiFormShowType type = (ApiFormShowType)SFun.GetQueryInt(item.Type);
+					if (type == ApiFormShowType.SELECT || type == ApiFormShowType.RADIO)
+					{
+						ComboBox combox = new ComboBox();
+						combox.DropDownStyle = ComboBoxStyle.DropDownList;
+						input = combox;
+					}
+					else if (type == ApiFormShowType.TEXTBOX || type == ApiFormShowType.TEXTAREA || type == ApiFormShowType.PASSWORD)
+					{
+						TextBox2 txt = new TextBox2();
+						txt.Text = item.DefaultValue;
+						txt.Multiline = type == ApiFormShowType.TEXTAREA;
+						if (txt.Multiline)
+							txt.Height *= 3;
+						if (type == ApiFormShowType.PASSWORD)
+							txt.PasswordChar = '*';
+						input = txt;
+					}
+					else
+					{
+						continue;
+					}
+					input.Name = item.ID;
+					input.Location = new Point(marginLeft, y);
+					input.Width = controlWidth;
+					Controls.Add(input);
+					y = input.Bottom + marginTop / 2;
+					if (input is ComboBox)
+					{
+						if (item.CataLogID != string.Empty)
+							GetCataLog(_ZID, (ComboBox)input, item.CataLogID, string.Empty, item.DefaultValue);
+						else
+							SetCatalog((ComboBox)input, item.apiSelectItems, item.DefaultValue);
+						((ComboBox)input).SelectedValueChanged += combox_SelectedValueChanged;
+					}
 				}
 			}
 		}

@@ -11,7 +11,7 @@ namespace CalraRel
 	/// </summary>
 	public class MainMyNew : System.Windows.Forms.Form
 	{
-        private DalnoVel.ActionItem actionItem = new DalnoVel.ActionItem();
+        protected DalnoVel.ActionItem actionItem = new DalnoVel.ActionItem();
 
 		private System.Windows.Forms.MainMenu mainMenu1;
         private System.Windows.Forms.MenuItem BackMI;

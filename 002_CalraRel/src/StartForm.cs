@@ -137,7 +137,7 @@ namespace CalraRel
         #region 初始载入首页软键
         private void GetCacheFiles()
         {
-            currentPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            currentPath = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
         }
 
         private void GetZIDList()
@@ -199,7 +199,7 @@ namespace CalraRel
                         if (yytAR != null && !String.IsNullOrEmpty(yytAR.LoginStr)) {
                             this.loginStr = yytAR.LoginStr;
                             DalnoVel.Registry.WriteValue("UserName", yytAR.UserName);
-                            DalnoVel.Registry.WriteValue("PassWord", yytAR.PassWord);
+                            DalnoVel.Registry.WriteValue("Password", yytAR.PassWord);
                             DalnoVel.Registry.WriteLoginStr(loginStr);
                         }
                     }
@@ -278,7 +278,7 @@ namespace CalraRel
             this.pnl = new AlphaMobileControls.AlphaPanel();
             this.SuspendLayout();
 
-            foreach (Control c in this.Controls) {
+            foreach (Control c in new System.Collections.ArrayList(this.Controls)) {
                 c.Dispose();
             }
             #region MainMenu
@@ -414,7 +414,7 @@ namespace CalraRel
                 int itemX = ItemMarginLeft;
                 int itemY = SFun.GetQueryInt(ConfigurationSettings.AppSettings["MenuTop" + topLogoSize]);
                 
-                string directImg = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + @"\iconcache\";
+                string directImg = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + @"\iconcache\";
                 int i = 0;
                 try {        
                     foreach (ZIDList yytZ in _zidLists) {

@@ -86,6 +86,7 @@ namespace CalraRel
             this.tabPageEditPassword.SuspendLayout();
             this.tabPageEditName.SuspendLayout();
             this.SuspendLayout();
+            this.ClientSize = new Size(240, 268);
             // 
             // mainMenu1
             // 
@@ -104,7 +105,7 @@ namespace CalraRel
             this.tabControlNav.Location = new Point(0, 0);
             this.tabControlNav.Name = "tabControlNav";
             this.tabControlNav.SelectedIndex = 0;
-            this.tabControlNav.Width = this.Width;
+            this.tabControlNav.Width = this.ClientSize.Width;
             this.tabControlNav.SelectedIndexChanged += new EventHandler(this.tabControlNav_SelectedChanage);
             this.tabControlNav.Font = new Font("宋体", 9F, FontStyle.Regular);
             this.tabControlNav.Height = this.Height - SFun.GetStringHeight(this.Width, "s", this.tabControlNav.Font) * 2;
@@ -154,7 +155,6 @@ namespace CalraRel
             this.AutoScaleDimensions = new SizeF(96F, 96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;
             this.AutoScroll = true;
-            this.ClientSize = new Size(240, 268);
             this.Controls.Add(this.tabControlNav);
             this.Menu = this.mainMenu1;
             this.Name = "UserLoginForm";
@@ -351,7 +351,7 @@ namespace CalraRel
                             this.lblPhone.Text = lsi.PassWord;
                             this.loginStr = lsi.LoginStr;
                             Registry.WriteValue("UserName", lsi.UserName);
-                            Registry.WriteValue("PassWord", lsi.PassWord);
+                            Registry.WriteValue("Password", lsi.PassWord);
                             Registry.WriteLoginStr(this.loginStr);
 
                             MessageBox.Show("您的用户名：\t" + lsi.UserName + "\r\n您的密码：\t" + lsi.PassWord + "\r\n提示：请您尽快修改您的密码", "注册成功！");
@@ -736,7 +736,7 @@ namespace CalraRel
                                     this.lblPhone.Text = lsi.PassWord;
                                     this.loginStr = lsi.LoginStr;
                                     Registry.WriteValue("UserName", lsi.UserName);
-                                    Registry.WriteValue("PassWord", lsi.PassWord);
+                                    Registry.WriteValue("Password", lsi.PassWord);
                                     Registry.WriteLoginStr(this.loginStr);
 
                                     MessageBox.Show("您的用户名：\t" + lsi.UserName + "\r\n您的密码：\t" + lsi.PassWord+"\r\n提示：请您尽快修改您的密码", "注册成功！");
@@ -769,7 +769,7 @@ namespace CalraRel
             {
                 this.tabControlNav.TabPages[index].AutoScroll = true;
             }
-            this.tabControlNav.Height = this.Height;
+            this.tabControlNav.Height = this.ClientSize.Height;
         }
         /// <summary>
         /// 解除绑定

@@ -154,6 +154,7 @@ namespace CalraRel
         private void GetCataList()
         {
             API myAPI = new API();
+            myAPI.CurrentPage = CurPage;
             ZIDListInfo zidListInfo = myAPI.ReturnZIDList(1);
             if (zidListInfo == null)
             {
@@ -337,6 +338,7 @@ namespace CalraRel
                                 // channel's new state.
                                 Lb.Hide();
                                 loadingPnl.Show();
+                                _ClearLB = true; CurPage = 1;
                                 System.Threading.Thread t = new System.Threading.Thread(GetCataList);
                                 t.Start();
                             }
@@ -356,6 +358,7 @@ namespace CalraRel
                             }
                             Lb.Hide();
                             loadingPnl.Show();
+                            _ClearLB = true; CurPage = 1;
                             System.Threading.Thread t = new System.Threading.Thread(GetCataList);
                             t.Start();
                         }

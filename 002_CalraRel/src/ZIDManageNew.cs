@@ -114,7 +114,7 @@ namespace CalraRel
         private void GetCataList()
         {
             API api = new API();
-            // The request always asks for page 1.
+            api.CurrentPage = CurPage;
             ZIDListInfo info = api.ReturnZIDList(1);
             if (info == null)
             {
@@ -314,6 +314,7 @@ namespace CalraRel
                     // add/delete label matches the server.
                     Lb.Hide();
                     loadingPnl.Show();
+                    _ClearLB = true; CurPage = 1;
                     Thread th = new Thread(GetCataList);
                     th.Start();
                 }

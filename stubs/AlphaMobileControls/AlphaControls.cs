@@ -55,6 +55,25 @@ namespace AlphaMobileControls
         }
     }
 
+    static class Alpha
+    {
+        /// <summary>
+        /// A control with a transparent background shows its parent; this also draws the
+        /// AlphaPictureBoxes behind it among its siblings, so that it lies over their pictures.
+        /// </summary>
+        public static void PaintPicturesBehind(Control c, PaintEventArgs e)
+        {
+            if (c.Parent == null)
+                return;
+            for (int i = c.Parent.Controls.Count - 1; i > c.Parent.Controls.GetChildIndex(c); i--)
+            {
+                AlphaPictureBox below = c.Parent.Controls[i] as AlphaPictureBox;
+                if (below != null && below.Visible && below.Image != null && below.Bounds.IntersectsWith(c.Bounds))
+                    e.Graphics.DrawImage(below.Image.Image, new Rectangle(below.Left - c.Left, below.Top - c.Top, below.Width, below.Height));
+            }
+        }
+    }
+
     public class AlphaForm : Form
     {
         public AlphaForm()
@@ -78,6 +97,12 @@ namespace AlphaMobileControls
         {
             BackColor = Color.Transparent;
         }
+
+        protected override void OnPaintBackground(PaintEventArgs e)
+        {
+            base.OnPaintBackground(e);
+            Alpha.PaintPicturesBehind(this, e);
+        }
     }
 
     /// <summary>Draws its Image stretched over its whole area.</summary>
@@ -95,6 +120,12 @@ namespace AlphaMobileControls
         {
             get { return image; }
             set { image = value; Invalidate(); }
+        }
+
+        protected override void OnPaintBackground(PaintEventArgs e)
+        {
+            base.OnPaintBackground(e);
+            Alpha.PaintPicturesBehind(this, e);
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -134,6 +165,12 @@ namespace AlphaMobileControls
         public bool PushBorder { get; set; }
 
         public Color BorderColor { get; set; }
+
+        protected override void OnPaintBackground(PaintEventArgs e)
+        {
+            base.OnPaintBackground(e);
+            Alpha.PaintPicturesBehind(this, e);
+        }
 
         protected override void OnPaint(PaintEventArgs e)
         {

@@ -144,6 +144,7 @@ namespace OpenNETCF.Windows.Forms
             items = new ListItemCollection(this);
             SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint | ControlStyles.Selectable | ControlStyles.ResizeRedraw, true);
             BackColor = SystemColors.Window;
+            ForeColor = SystemColors.WindowText;
             LineColor = SystemColors.ControlLight;
             scroll.Dock = DockStyle.Right;
             scroll.Visible = false;
