@@ -23,7 +23,8 @@ namespace Tests
                 Registry.WriteValue("LastNotifyCheck", DateTime.Now.ToString());
             StartForm form = new StartForm(arg);
             form.Show();
-            Ui.Until(() => Buttons(form).Length > 0 || RetryShown(form));
+            try { Ui.Until(() => Buttons(form).Length > 0 || RetryShown(form)); }
+            catch (TimeoutException) { throw new TimeoutException("home: " + string.Join("|", form.Controls.Cast<Control>().Select(c => c.GetType().Name + ":" + c.Text + ":" + c.Visible))); }
             return form;
         }
 
@@ -194,5 +195,211 @@ namespace Tests
                 Assert.True(form.Visible);
             }
         }
-    }
+    
+        static Label Error(Form f)
+        {
+            return Page(f).Controls.OfType<Label>().Single(l => l.ForeColor == Color.Red);
+        }
+
+        static void Tab(Form f, int index)
+        {
+            f.Controls.OfType<TabControl>().Single().SelectedIndex = index;
+        }
+
+        [Fact]
+        public void AccountLogsIn()
+        {
+            TestEnv.Connect();
+            using (UserLoginForm f = new UserLoginForm())
+            {
+                f.Show();
+                Submit("U", "demo", "P", "bad")(f);
+                Assert.Equal("用户名或密码错误", Error(f).Text);
+                Submit("U", "demo", "P", "1234")(f);
+                Assert.True(f.IsLoad);
+                Assert.NotEqual("", Registry.ReadLoginStr());
+                Assert.Equal("demo", Registry.ReadValue("UserName"));
+            }
+        }
+
+        [Fact]
+        public void AccountRegistersAndRefusesATakenName()
+        {
+            TestEnv.Connect();
+            using (UserLoginForm f = new UserLoginForm())
+            {
+                f.Show();
+                Ui.Pump();
+                Tab(f, 1);
+                Submit("UserName", "demo", "PassWord", "x")(f);
+                Assert.Equal("用户名“demo”已被使用", Error(f).Text);
+                string name = "r" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                Submit("UserName", name, "PassWord", "pw")(f);
+                Assert.True(f.IsLoad);
+                Assert.Equal(name, Registry.ReadValue("UserName"));
+            }
+        }
+
+        [Fact]
+        public void AccountOneClickRegistrationShowsTheGeneratedPassword()
+        {
+            TestEnv.Connect();
+            using (UserLoginForm f = new UserLoginForm())
+            {
+                f.Show();
+                Ui.Pump();
+                Ui.Run(() => Tab(f, 2), Ui.Message("您确定要一键注册吗？", DialogResult.OK), Ui.Message("注册成功！"));
+                string password = Registry.ReadValue("Password");
+                Assert.Equal(6, password.Length);
+                Tab(f, 0);
+                Assert.Contains(password, Page(f).Controls.OfType<Label>().Select(l => l.Text));
+                Assert.Contains(Registry.ReadValue("UserName"), Page(f).Controls.OfType<Label>().Select(l => l.Text));
+            }
+        }
+
+        [Fact]
+        public void AccountChangesPasswordAndNameAndSwitchesUser()
+        {
+            string name = "c" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            TestEnv.Connect();
+            new API().ReturnUserRegInfo("UserName=" + name + "&PassWord=p1&");
+            TestEnv.Connect(name, "p1");
+            Registry.WriteValue("UserName", name);
+            using (UserLoginForm f = new UserLoginForm())
+            {
+                f.Show();
+                Ui.Pump();
+                Assert.Equal("账户设置", f.Text);
+                Tab(f, 1);
+                Submit("OldPassWord", "bad", "NewPassWord", "p2")(f);
+                Assert.Equal("当前密码不正确", Error(f).Text);
+                Submit("OldPassWord", "p1", "NewPassWord", "p2")(f);
+                Assert.Equal("密码已修改", Error(f).Text);
+                Tab(f, 2);
+                Submit("PassWord", "p2", "NewUserName", name + "n")(f);
+                Assert.Equal("登录名已改为：" + name + "n", Error(f).Text);
+                Assert.Equal(name + "n", Registry.ReadValue("UserName"));
+                Tab(f, 3);
+                Submit("U", "demo", "P", "1234")(f);
+                Assert.Equal("demo", Registry.ReadValue("UserName"));
+                Assert.True(f.IsLoad);
+            }
+        }
+
+        internal static ZIDList Channel(int zid)
+        {
+            API api = new API();
+            api.CurrentPage = zid > 8 ? 2 : 1;
+            return api.ReturnZIDList(1).zidLists.Single(z => z.ZID == zid);
+        }
+
+        /// <summary>A channel's form, shown, with the list or search it opened.</summary>
+        internal static ZForm Open(int zid)
+        {
+            ZForm form = new ZForm(Channel(zid));
+            form.BackMenuText = "返回首页";
+            form.Show();
+            return form;
+        }
+
+        internal static T View<T>(Form form) where T : Control
+        {
+            TabControl tabs = form.Controls.OfType<TabControl>().SingleOrDefault();
+            Control.ControlCollection controls = tabs == null ? form.Controls : tabs.TabPages[tabs.SelectedIndex].Controls;
+            T view = null;
+            Ui.Until(() => (view = controls.OfType<T>().LastOrDefault(c => c.Visible)) != null);
+            return view;
+        }
+
+        [Fact]
+        public void ChannelOpensFromHomeWithItsTabs()
+        {
+            TestEnv.Connect("demo", "1234");
+            using (StartForm home = Home())
+                Ui.Run(() => Ui.Click(Buttons(home)[0]), f =>
+                {
+                    TabControl tabs = f.Controls.OfType<TabControl>().Single();
+                    Assert.Equal(new[] { "新闻", "搜索", "网页", "签到" }, tabs.TabPages.Cast<TabPage>().Select(t => t.Text));
+                    Assert.Equal(0, tabs.SelectedIndex);
+                    Assert.Equal("国内", Rows(View<CList>(f))[0]);
+                    Menu(f, "返回首页").PerformClick();
+                });
+            ZForm single = Open(2);
+            Assert.Null(single.Controls.OfType<TabControl>().SingleOrDefault(t => t.TabPages.Count > 0));
+            Assert.Equal(new[] { "订票热线", "天气预报电话", "铁路网站" }, Rows(View<CList>(single)));
+            Menu(single, "返回首页").PerformClick();
+            Assert.True(single.IsDisposed);
+        }
+
+        [Fact]
+        public void ContentListGoesIntoCategoriesPagesAndBack()
+        {
+            TestEnv.Connect("demo", "1234");
+            using (ZForm f = Open(1))
+            {
+                CList list = View<CList>(f);
+                Assert.Equal(new[] { "国内", "国际", "专题", "我的收藏", "暂无内容" }, Rows(list));
+                Assert.NotNull(Menu(f, "搜索"));
+                Tap(list, "国内");
+                Ui.Until(() => Rows(list)[0] == "返回上级");
+                Assert.Equal(new[] { "返回上级", "北京新闻", "全国铁路客运量创新高", "天津港吞吐量增长", "上海举办国际进口博览会", "杭州西湖游客增多", "显示更多>>" }, Rows(list));
+                Assert.Equal(new[] { "收藏", "下载", "原网页", "专题", "浏览" }, Menu(f, "菜单").MenuItems.Cast<MenuItem>().Select(m => m.Text));
+                Tap(list, "显示更多>>");
+                Ui.Until(() => Rows(list).Length == 9);
+                Assert.Equal(new[] { "全国冬小麦长势良好", "上海新建三所学校", "天津新建滨海公园" }, Rows(list).Skip(6));
+                Tap(list, "返回上级");
+                Ui.Until(() => Rows(list)[0] == "国内");
+                Ui.Run(() => { Tap(list, "暂无内容"); Ui.Until(() => Rows(list).Length == 1); }, Ui.Message("这个栏目还没有内容，请稍后再来。"));
+                Assert.Equal("E", List(list).Items[0].Tag);
+            }
+        }
+
+        [Fact]
+        public void RowActionsRunByTheirType()
+        {
+            TestEnv.Connect("demo", "1234");
+            using (ZForm f = Open(1))
+            {
+                CList list = View<CList>(f);
+                Tap(list, "国内");
+                Ui.Until(() => Rows(list)[0] == "返回上级");
+                List(list).SelectedIndex = 2;
+                Ui.Run(() => Ui.Click(List(list)), w => { Assert.IsType<ShowWeb>(w); Assert.Equal("全国铁路客运量创新高", w.Text); w.Close(); });
+                Ui.Run(() => Menu(f, "收藏").PerformClick(), Ui.Message("已收藏：全国铁路客运量创新高"));
+                Ui.Run(() => Menu(f, "原网页").PerformClick(), w => { Assert.IsType<ShowHtml>(w); Assert.Equal("铁路出行指南", w.Text); w.Close(); });
+                List(list).SelectedIndex = 2;
+                string launched = TestEnv.NativeStderr(() => Ui.Run(() => Menu(f, "下载").PerformClick(), Ui.Message("您将要打开手机浏览器下载文件")));
+                Assert.Equal("CreateProcess iexplore.exe " + TestEnv.Service.BaseUrl + "/files/n1.txt\n", launched);
+                Menu(f, "专题").PerformClick();
+                Ui.Until(() => Rows(list).Contains("专题：年终盘点"));
+                Assert.Equal("返回上级", Rows(list)[0]);
+            }
+            using (ZForm f = Open(1))
+            {
+                CList list = View<CList>(f);
+                Tap(list, "我的收藏");
+                Ui.Until(() => Rows(list).Contains("全国铁路客运量创新高"));
+                List(list).SelectedIndex = 1;
+                Ui.Run(() => Menu(f, "取消收藏").PerformClick(), Ui.Message("已取消收藏"));
+            }
+        }
+
+        [Fact]
+        public void ContactRowsDialAndOpenTheBrowser()
+        {
+            TestEnv.Connect("demo", "1234");
+            using (ZForm f = Open(2))
+            {
+                CList list = View<CList>(f);
+                StringWriter dialled = new StringWriter();
+                TextWriter stderr = Console.Error;
+                Console.SetError(dialled);
+                try { Ui.Run(() => Tap(list, "订票热线"), Ui.Message("您将要拨打号码：01012345678")); }
+                finally { Console.SetError(stderr); }
+                Assert.Equal("Dial 01012345678", dialled.ToString().Trim());
+                string launched = TestEnv.NativeStderr(() => Ui.Run(() => Tap(list, "铁路网站"), Ui.Message("您将要打开手机浏览器访问")));
+                Assert.Equal("CreateProcess iexplore.exe " + TestEnv.Service.BaseUrl + "/pages/rail.html\n", launched);
+            }
+        }
+}
 }

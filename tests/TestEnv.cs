@@ -40,11 +40,13 @@ namespace Tests
             return port;
         }
 
-        /// <summary>config.xml pointing at the stand-in, a clean registry key, and a login if a user is given.</summary>
+        /// <summary>config.xml pointing at the stand-in, a clean registry key and cache, and a login if a user is given.</summary>
         public static DalnoVel.API Connect(string user = null, string password = null)
         {
             WriteConfig("apiHeadURL", Service.BaseUrl);
             ClearRegistry();
+            // The program keeps the channel list (with the stand-in's address in it) for a day.
+            File.Delete(Path.Combine(Dir, "cache", "zidlist.xml"));
             if (user != null)
                 DalnoVel.Registry.WriteLoginStr(new DalnoVel.API().ReturnLoginInfo("U=" + user + "&P=" + password + "&").LoginStr);
             return new DalnoVel.API();

@@ -16,7 +16,6 @@ namespace Tests
     {
         static readonly Queue<Action<Form>> answers = new Queue<Action<Form>>();
         static readonly HashSet<Form> seen = new HashSet<Form>();
-        static System.Windows.Forms.Timer timer;
         static Exception failure;
 
         public static void Until(Func<bool> done, int ms = 15000)
@@ -47,13 +46,13 @@ namespace Tests
             foreach (Action<Form> a in dialogAnswers)
                 answers.Enqueue(a);
             failure = null;
-            if (timer == null)
+            // The timer ticks on the thread that runs the action, inside the dialogs' modal loops.
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
             {
-                timer = new System.Windows.Forms.Timer { Interval = 50 };
                 timer.Tick += Tick;
                 timer.Start();
+                action();
             }
-            action();
             Exception f = failure;
             int left = answers.Count;
             answers.Clear();

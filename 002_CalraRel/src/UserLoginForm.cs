@@ -216,7 +216,7 @@ namespace CalraRel
             {
                 if (c is TextBox2 && c.Tag != null)
                 {
-                    if (c.Tag.ToString() == "U" || c.Tag.ToString() == "UserName") userName = c.Text.Trim();
+                    if (c.Tag.ToString() == "U" || c.Tag.ToString() == "UserName" || c.Tag.ToString() == "NewUserName") userName = c.Text.Trim();
                     formString += c.Tag + "=" + System.Uri.EscapeDataString(((TextBox2)c).Text.Trim()) + "&";
 
                 }

@@ -273,7 +273,8 @@ namespace CalraRel.ZList
                         }
                         else if (Lb.Items[Lb.SelectedIndex].Tag.ToString() == "C")
                         {
-                            int selectedIndex = Lb.SelectedIndex;
+                            // Item rows follow the category rows.
+                            int selectedIndex = Lb.SelectedIndex - _basiccata.lItems.Count;
                             if (this._basiccata.HasBack || hasBack)
                             {
                                 selectedIndex--;
@@ -1057,7 +1058,7 @@ namespace CalraRel.ZList
                                 }
                                 else if (Lb.Items[Lb.SelectedIndex].Tag.ToString() == "C")
                                 {
-                                    int selectedIndex = Lb.SelectedIndex;
+                                    int selectedIndex = Lb.SelectedIndex - _basiccata.lItems.Count;
 
                                     if (this._basiccata.HasBack || hasBack)
                                     {

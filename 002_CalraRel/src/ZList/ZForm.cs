@@ -254,7 +254,7 @@ namespace CalraRel.ZList
                 SetTab(setindex);
 
                 // Index 0 is already selected, so it needs no change. Any other index raises
-                // SelectedIndexChanged, and that handler rebuilds the page.
+                // SelectedIndexChanged, which rebuilds nothing until loaded is set.
                 if (setindex > 0)
                 {
                     this.tabControl.SelectedIndex = setindex;
@@ -305,6 +305,8 @@ namespace CalraRel.ZList
             {
                 int index = ((TabControl)sender).SelectedIndex;
 
+                // Adding the pages during Load selects the first one; Load fills the default tab itself.
+                if (!loaded) return;
                 setindex = index;
 
                 if (tabControl.TabPages[index].Controls.Count > 0)
