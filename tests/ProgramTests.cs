@@ -106,6 +106,27 @@ namespace Tests
         }
 
         [Fact]
+        public void StartArgumentsOpenLatestOrTheLogin()
+        {
+            TestEnv.Connect();
+            Ui.Run(() =>
+            {
+                using (StartForm home = Home("Login"))
+                {
+                    // The home screen is rebuilt after the login, on the UI thread.
+                    Ui.Pump(1000);
+                    Assert.Equal(5, Buttons(home).Count(b => !b.InvokeRequired));
+                }
+            }, Submit("U", "demo", "P", "1234"));
+            Assert.NotEqual("", Registry.ReadLoginStr());
+            Ui.Run(() =>
+            {
+                using (StartForm home = Home("New"))
+                    Assert.Equal(5, Buttons(home).Length);
+            }, f => { Assert.IsType<MainMyNew>(f); f.Close(); });
+        }
+
+        [Fact]
         public void HomeScreenShowsTheChannelsFromTheServiceWithCachedIcons()
         {
             TestEnv.Connect("demo", "1234");
@@ -322,6 +343,7 @@ namespace Tests
                     Assert.Equal(new[] { "新闻", "搜索", "网页", "签到" }, tabs.TabPages.Cast<TabPage>().Select(t => t.Text));
                     Assert.Equal(0, tabs.SelectedIndex);
                     Assert.Equal("国内", Rows(View<CList>(f))[0]);
+                    Ui.Run(() => tabs.SelectedIndex = 3, Ui.Message("签到成功，您已签到"));
                     Menu(f, "返回首页").PerformClick();
                 });
             ZForm single = Open(2);

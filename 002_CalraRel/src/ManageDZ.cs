@@ -31,8 +31,8 @@ namespace CalraRel
         private void ManageDZ_Load(object sender, EventArgs e)
         {
             this.Controls.Add(zidManage);
-            zidManage.Width = this.Width;
-            zidManage.Height = this.Height;
+            zidManage.Width = this.ClientSize.Width;
+            zidManage.Height = this.ClientSize.Height;
             zidManage.ZidListLoad();
             zidManage.Focus();
         }

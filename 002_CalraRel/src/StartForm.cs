@@ -355,8 +355,7 @@ namespace CalraRel
                     this.isLoad = fu.IsLoad;
                 }
                 if (this.isLoad) {
-                    Thread m_th = new Thread(RefreshStartForm);
-                    m_th.Start();
+                    RefreshStartForm();
                     SetSettingMenu();
                 }
             }
