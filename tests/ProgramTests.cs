@@ -92,10 +92,18 @@ namespace Tests
             {
                 try
                 {
-                    Ui.Until(() => first.HasExited || File.Exists("/tmp/coredll-event-CalraRelEvent"));
-                    System.Threading.Thread.Sleep(1000);
+                    // The program's own single-instance check, asked from here, finds the first start.
+                    Type manager = typeof(StartForm).Assembly.GetType("CalraRel.AppExcutionManager");
+                    Ui.Until(() =>
+                    {
+                        using (IDisposable m = (IDisposable)Activator.CreateInstance(manager, "CalraRel"))
+                            return first.HasExited || !(bool)manager.GetProperty("IsFirstInstance").GetValue(m);
+                    });
                     using (Process second = Process.Start(start))
+                    {
                         Assert.True(second.WaitForExit(20000));
+                        Assert.Equal(0, second.ExitCode);
+                    }
                     Assert.False(first.HasExited);
                 }
                 finally
