@@ -74,8 +74,8 @@ namespace CalraRel
         {
             clist = new CList(actionItem, this);
             this.Controls.Add(clist);
-            clist.Height = this.Height - marginTop;
-            clist.Width = this.Width;
+            clist.Height = this.ClientSize.Height - marginTop;
+            clist.Width = this.ClientSize.Width;
             clist.ItemHeight = itemHeight;
             clist.Load();
             clist.Focus();
