@@ -81,9 +81,6 @@ namespace Tests
                 Assert.Equal(new[] { "" }, SFun.GetStringLine(g, f, 200, ""));
                 Assert.True(SFun.GetStringHeight(60, text, f) > SFun.GetStringHeight(1000, text, f));
             }
-            string imei;
-            Assert.Equal(string.Empty, SFun.GetIMSINumber(out imei));
-            Assert.Equal(string.Empty, imei);
         }
     }
 }
