@@ -21,7 +21,7 @@ namespace ZendenexServer
 
         class User
         {
-            public string Name, Password;
+            public string Name, Password, LoginStr;
             public List<int> Channels;
             public List<XElement> Favourites = new List<XElement>();
             public Dictionary<string, bool> Settings = new Dictionary<string, bool>();
@@ -140,7 +140,13 @@ namespace ZendenexServer
 
         User AddUser(string name, string password)
         {
-            User u = new User { Name = name, Password = password, Channels = DefaultChannels() };
+            // The login string is made from the name the user was created with, so that a user of
+            // data.xml stays logged in across restarts of the stand-in and keeps it when renamed.
+            string login = "L" + BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(name.ToLowerInvariant()))).Replace("-", "").Substring(0, 16);
+            while (logins.ContainsKey(login))
+                login += "x";
+            User u = new User { Name = name, Password = password, LoginStr = login, Channels = DefaultChannels() };
+            logins[login] = u;
             foreach (XElement s in data.Elements("Setting"))
                 u.Settings[A(s, "Key")] = A(s, "Default") == "1";
             users.Add(u);
@@ -155,13 +161,6 @@ namespace ZendenexServer
         XElement Channel(int zid)
         {
             return data.Elements("Channel").FirstOrDefault(c => A(c, "ZID") == zid.ToString());
-        }
-
-        string Login(User u)
-        {
-            string token = "L" + random.Next().ToString("x8") + random.Next().ToString("x8");
-            logins[token] = u;
-            return token;
         }
 
         /// <summary>GetAll=0: the user's channels (a guest's are the default ones); GetAll=1: every channel, paged, with IsSelected.</summary>
@@ -420,7 +419,7 @@ namespace ZendenexServer
 
         XElement LoginAnswer(User u, string message)
         {
-            return Z(Status(true, message), new XElement("LoginStr", Login(u)));
+            return Z(Status(true, message), new XElement("LoginStr", u.LoginStr));
         }
 
         User Find(string name)
@@ -451,7 +450,7 @@ namespace ZendenexServer
             string name;
             do { name = "wm" + (++autoCount); } while (Find(name) != null);
             User u = AddUser(name, random.Next(100000, 1000000).ToString());
-            return Z(Status(true, "注册成功"), new XElement("UserName", u.Name), new XElement("PassWord", u.Password), new XElement("LoginStr", Login(u)));
+            return Z(Status(true, "注册成功"), new XElement("UserName", u.Name), new XElement("PassWord", u.Password), new XElement("LoginStr", u.LoginStr));
         }
 
         XElement EditPassword(Request q, User user)
