@@ -183,32 +183,54 @@ namespace Tests
                 Assert.Contains("<LoginStr>", post.Webstring);
         }
 
+        /// <summary>
+        /// A server on a free port that reads each request whole into requests; the first
+        /// connection is closed without an answer when failFirst, the others get a plain "OK".
+        /// </summary>
+        static System.Net.Sockets.TcpListener Serve(System.Collections.Generic.List<string> requests, int count, bool failFirst)
+        {
+            System.Net.Sockets.TcpListener server = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            System.Text.Encoding latin1 = System.Text.Encoding.GetEncoding(28591);
+            new Thread(() =>
+            {
+                for (int i = 0; i < count; i++)
+                    using (System.Net.Sockets.TcpClient c = server.AcceptTcpClient())
+                    {
+                        Stream net = c.GetStream();
+                        string request = "";
+                        while (!request.Contains("\r\n\r\n"))
+                            request += latin1.GetString(new[] { (byte)net.ReadByte() });
+                        string length = request.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith("Content-Length:"));
+                        for (int n = length == null ? 0 : int.Parse(length.Substring(15)); n > 0; n--)
+                            request += latin1.GetString(new[] { (byte)net.ReadByte() });
+                        lock (requests)
+                            requests.Add(request);
+                        byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nOK");
+                        if (!failFirst || i > 0)
+                            net.Write(answer, 0, answer.Length);
+                    }
+            }) { IsBackground = true }.Start();
+            return server;
+        }
+
         [Fact]
         public void AFailedRequestIsRetriedOnceThroughTheProxy()
         {
             TestEnv.Connect();
-            System.Net.Sockets.TcpListener flaky = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            flaky.Start();
-            int calls = 0;
-            new Thread(() =>
-            {
-                // The first connection is closed without an answer, the second is answered.
-                for (int i = 0; i < 2; i++)
-                    using (System.Net.Sockets.TcpClient c = flaky.AcceptTcpClient())
-                    {
-                        Thread.Sleep(100);
-                        byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nOK");
-                        if (++calls == 2)
-                            c.GetStream().Write(answer, 0, answer.Length);
-                    }
-            }) { IsBackground = true }.Start();
-            using (WebIF web = new WebIF("http://127.0.0.1:" + ((IPEndPoint)flaky.LocalEndpoint).Port + "/"))
+            System.Collections.Generic.List<string> requests = new System.Collections.Generic.List<string>();
+            System.Net.Sockets.TcpListener flaky = Serve(requests, 2, true);
+            // Over 500 characters: the query goes as a POST body, on the retry too.
+            string url = "http://127.0.0.1:" + ((IPEndPoint)flaky.LocalEndpoint).Port + "/a?b=1&pad=" + new string('x', 600);
+            using (WebIF web = new WebIF(url))
             {
                 Assert.Equal("OK", web.Webstring);
                 Assert.Equal("", web.ErrorStr);
             }
             flaky.Stop();
-            Assert.Equal(2, calls);
+            Assert.Equal(2, requests.Count);
+            Assert.All(requests, r => Assert.StartsWith("POST /a ", r));
+            Assert.All(requests, r => Assert.EndsWith("&b=1&pad=" + new string('x', 600), r));
             Assert.Equal("1", Registry.ReadValue("PROXY"));
             using (WebIF down = new WebIF("http://127.0.0.1:" + TestEnv.FreePort() + "/x"))
             {
@@ -216,6 +238,29 @@ namespace Tests
                 Assert.Null(down.Webstring);
                 Assert.Contains("WebException", down.ErrorStr);
             }
+        }
+
+        [Fact]
+        public void UploadsAreClosedAndTheirAnswersRead()
+        {
+            TestEnv.Connect();
+            string file = Path.Combine(TestEnv.Dir, "upload.txt");
+            File.WriteAllText(file, "hello");
+            using (WebIF gzip = new WebIF(TestEnv.Service.BaseUrl + "/action/Result.xml", "ZID=1&ActionID=upload", new[] { file }))
+            {
+                Assert.True(gzip.IsOK);
+                Assert.Contains("<StatusInfo>", gzip.Webstring);
+            }
+            System.Collections.Generic.List<string> requests = new System.Collections.Generic.List<string>();
+            System.Net.Sockets.TcpListener plain = Serve(requests, 1, false);
+            using (WebIF web = new WebIF("http://127.0.0.1:" + ((IPEndPoint)plain.LocalEndpoint).Port + "/up", "a=1&b=2", new[] { file }))
+            {
+                Assert.True(web.IsOK);
+                Assert.Equal("OK", web.Webstring);
+            }
+            plain.Stop();
+            string boundary = requests[0].Split(new[] { "boundary=" }, StringSplitOptions.None)[1].Split('\r')[0];
+            Assert.EndsWith("\r\nhello\r\n--" + boundary + "--\r\n", requests[0]);
         }
     }
 }

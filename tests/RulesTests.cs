@@ -31,7 +31,7 @@ namespace Tests
             Assert.False(RegisterValidate.ValidatePhone("23000000000"));
             Assert.False(RegisterValidate.ValidatePhone("1300000000"));
             Assert.True(RegisterValidate.ValidateEmail("a.b@c.com"));
-            Assert.True(RegisterValidate.ValidateEmail("x a@b.cn y"));
+            Assert.False(RegisterValidate.ValidateEmail("x a@b.cn y"));
             Assert.False(RegisterValidate.ValidateEmail("a@b"));
         }
 

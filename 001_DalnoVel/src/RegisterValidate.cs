@@ -60,12 +60,11 @@ namespace DalnoVel
         /// </summary>
         public static bool ValidateEmail(string str)
         {
-            string pattern = @"\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*";
+            string pattern = @"^\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$";
 
             Regex re = new Regex(pattern, RegexOptions.Compiled | RegexOptions.Singleline);
 
-            // IsMatch is unanchored, so the pattern may match anywhere inside the string, not the
-            // whole of it.
+            // The pattern is anchored, so it must match the whole string.
             if (re.IsMatch(str))
             {
                 return true;

@@ -9,8 +9,8 @@ namespace DalnoVel
     public class Registry
     {
         /// <summary>
-        /// Returns "" when the key or the LoginStr value is missing. GetValue then yields null, the
-        /// ToString call throws, and the catch keeps the initial empty string.
+        /// Returns "" when the key or the LoginStr value is missing: GetValue then yields its
+        /// default "", and the key is closed.
         /// </summary>
         public static string ReadLoginStr()
         {
@@ -22,7 +22,7 @@ namespace DalnoVel
                     retStr = "";
                 else
                 {
-                    retStr = RegKey.GetValue("LoginStr").ToString();
+                    retStr = RegKey.GetValue("LoginStr", "").ToString();
                     RegKey.Close();
                 }
             }
@@ -82,7 +82,7 @@ namespace DalnoVel
                     retStr = "";
                 else
                 {
-                    retStr = RegKey.GetValue(KeyName).ToString();
+                    retStr = RegKey.GetValue(KeyName, "").ToString();
                     RegKey.Close();
                 }
             }
@@ -123,7 +123,7 @@ namespace DalnoVel
                     retStr = "";
                 else
                 {
-                    retStr = RegKey.GetValue(KeyName).ToString();
+                    retStr = RegKey.GetValue(KeyName, "").ToString();
                     RegKey.Close();
                 }
             }
@@ -144,7 +144,7 @@ namespace DalnoVel
                     retStr = "";
                 else
                 {
-                    retStr = RegKey.GetValue("CorpID").ToString();
+                    retStr = RegKey.GetValue("CorpID", "").ToString();
                     RegKey.Close();
                 }
             }

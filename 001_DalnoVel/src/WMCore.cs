@@ -27,18 +27,22 @@ namespace DalnoVel
             public int ProcessID;
             public int ThreadID;
         }
+        [System.Runtime.InteropServices.DllImport("coredll.dll", EntryPoint = "CloseHandle")]
+        private static extern int CloseHandle(IntPtr hObject);
         private const int SW_MINIMIZED = 6;
         [System.Runtime.InteropServices.DllImport("coredll.dll", EntryPoint = "ShowWindow")]
         private static extern int ShowWindow(IntPtr hWnd, int nCmdShow);
         #endregion
         /// <summary>
-        /// Starts the browser with Url as its command line. The return value and the process
-        /// handles are ignored, so launch failures are not reported.
+        /// Starts the browser with Url as its command line. The return value is ignored, so launch
+        /// failures are not reported; the process handles are closed.
         /// </summary>
         public static void OpenPIE(string Url)
         {
             ProcessInfo oProcessInfo = new ProcessInfo();
             CreateProcess("iexplore.exe", Url, IntPtr.Zero, IntPtr.Zero, 0, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, oProcessInfo);
+            CloseHandle((IntPtr)oProcessInfo.hProcess);
+            CloseHandle((IntPtr)oProcessInfo.hThread);
 
         }
         /// <summary>
@@ -49,6 +53,8 @@ namespace DalnoVel
         {
             ProcessInfo oProcessInfo = new ProcessInfo();
             CreateProcess(Path, Param, IntPtr.Zero, IntPtr.Zero, 0, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, oProcessInfo);
+            CloseHandle((IntPtr)oProcessInfo.hProcess);
+            CloseHandle((IntPtr)oProcessInfo.hThread);
         }
         public WMCore()
         {

@@ -69,6 +69,7 @@ namespace DalnoVel
 
         private void GetWeb(string url, bool proxy)
         {
+            string fullUrl = url;
             try
             {
                 string str = "";
@@ -198,7 +199,7 @@ namespace DalnoVel
                 if (!this.TryChangeProxy)
                 {
                     this.TryChangeProxy = true;
-                    this.GetWeb(url, true);
+                    this.GetWeb(fullUrl, true);
                 }
                 else
                 {
@@ -239,7 +240,7 @@ namespace DalnoVel
                 // This separator goes before every part: CRLF, "--", the boundary, then CRLF.
                 byte[] buffer = Encoding.ASCII.GetBytes(str2 + str4);
                 string format = "Content-Disposition: form-data; name=\"{0}\";\r\n\r\n{1}";
-                string s = "Content-Disposition: form-data; name=\"{0}\";filename=\"{1}\"\r\n Content-Type: application/octet-stream\r\n\r\n";
+                string s = "Content-Disposition: form-data; name=\"{0}\";filename=\"{1}\"\r\nContent-Type: application/octet-stream\r\n\r\n";
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                 request.ContentType = ("multipart/form-data; boundary=" + str3);
                 request.Headers.Add("Accept-Encoding", "gzip");
@@ -299,8 +300,8 @@ namespace DalnoVel
                     }
                     stream2.Close();
                 }
-                // The closing separator follows the last part: CRLF, "--", the boundary, CRLF.
-                byte[] buffer5 = Encoding.ASCII.GetBytes(str2 + str4 + str2);
+                // The closing delimiter follows the last part: CRLF, "--", the boundary, "--", CRLF.
+                byte[] buffer5 = Encoding.ASCII.GetBytes(str2 + str + str3 + str + str2);
                 // The length is the body built so far plus the closing separator, which matches
                 // the two writes below.
                 request.ContentLength = stream.Length + buffer5.Length;
@@ -314,30 +315,33 @@ namespace DalnoVel
                 requestStream.Close();
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
+                    // A gzip answer is unpacked; any other is read as received.
+                    Stream stream3 = response.GetResponseStream();
                     if ((response.Headers["Content-Encoding"] != null) && (response.Headers["Content-Encoding"] == "gzip"))
                     {
-                        ICSharpCode.SharpZipLib.GZip.GZipInputStream stream3 = new ICSharpCode.SharpZipLib.GZip.GZipInputStream(response.GetResponseStream());
-                        if (stream3 != null)
-                        {
-                            MemoryStream stream4 = new MemoryStream();
-                            int size = 0x800;
-                            byte[] buffer7 = new byte[0x800];
-                            while (true)
-                            {
-                                size = stream3.Read(buffer7, 0, size);
-                                if (size <= 0)
-                                {
-                                    break;
-                                }
-                                stream4.Write(buffer7, 0, size);
-                            }
-                            this._webBytes = new byte[stream4.Length];
-                            stream4.Position = 0L;
-                            stream4.Read(this._webBytes, 0, this._webBytes.Length);
-                            stream4.Close();
-                        }
-                        stream3.Close();
+                        stream3 = new ICSharpCode.SharpZipLib.GZip.GZipInputStream(stream3);
                     }
+                    if (stream3 != null)
+                    {
+                        MemoryStream stream4 = new MemoryStream();
+                        int size = 0x800;
+                        byte[] buffer7 = new byte[0x800];
+                        while (true)
+                        {
+                            size = stream3.Read(buffer7, 0, size);
+                            if (size <= 0)
+                            {
+                                break;
+                            }
+                            stream4.Write(buffer7, 0, size);
+                        }
+                        this._webBytes = new byte[stream4.Length];
+                        stream4.Position = 0L;
+                        stream4.Read(this._webBytes, 0, this._webBytes.Length);
+                        stream4.Close();
+                        this._isOK = true;
+                    }
+                    stream3.Close();
                     response.Close();
                 }
                 request.Abort();
