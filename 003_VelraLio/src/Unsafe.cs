@@ -46,10 +46,9 @@ namespace VelraLio
 
     #region Document Interface
     /// <summary>
-    /// This is an IUnknown-based interface, so calls go through the vtable by declaration order.
-    /// Members must not be reordered, inserted or removed.
+    /// IDispatch-based like the document it extends, so each member is called by its DispId.
     /// </summary>
-    [Guid("CDD75622-07D9-11D3-9309-00C04FAE21F1"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [Guid("CDD75622-07D9-11D3-9309-00C04FAE21F1"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [ComImport]
     public interface IPIEHTMLDocument2 : IPIEHTMLDocument
     {
