@@ -130,7 +130,13 @@ namespace Tests
             Ui.Run(() =>
             {
                 using (StartForm home = Home("New"))
+                {
                     Assert.Equal(5, Buttons(home).Length);
+                    // The screen turns: the grid is rebuilt, the latest list is not opened again.
+                    home.Width += 40;
+                    Ui.Until(() => Ui.Field<int>(home, "PreFormWidth") == home.Width);
+                    Assert.Equal(5, Buttons(home).Length);
+                }
             }, f => { Assert.IsType<MainMyNew>(f); f.Close(); });
         }
 
@@ -153,6 +159,14 @@ namespace Tests
                     .Invoke(Buttons(form)[0], new object[] { new KeyEventArgs(Keys.Right) });
                 Assert.True(Buttons(form)[1].Focused);
             }
+            // An icon that can't be had leaves its channel without the icon, not the screen empty.
+            string cache = Path.Combine(TestEnv.Dir, "cache", "zidlist.xml");
+            File.WriteAllText(cache, File.ReadAllText(cache).Replace("/icon/2/", "/icon/none/"));
+            using (StartForm form = Home())
+            {
+                Assert.Equal(5, Buttons(form).Length);
+                Assert.Null(Buttons(form)[1].BackgroundImage);
+            }
         }
 
         [Fact]
@@ -169,13 +183,22 @@ namespace Tests
         [Fact]
         public void HomeScreenRetriesWhenTheServiceIsDown()
         {
-            TestEnv.Connect();
-            TestEnv.WriteConfig("apiHeadURL", "http://127.0.0.1:" + TestEnv.FreePort());
+            TestEnv.Connect("demo", "1234");
+            string down = "http://127.0.0.1:" + TestEnv.FreePort();
+            TestEnv.WriteConfig("apiHeadURL", down);
             using (StartForm form = Home())
             {
                 Assert.Equal("频道加载失败，请确认您的手机网络", form.Controls.OfType<AlphaLabel>().Single().Text);
                 TestEnv.WriteConfig("apiHeadURL", TestEnv.Service.BaseUrl);
                 form.Controls.OfType<Button>().Single().PerformClick();
+                Ui.Until(() => Buttons(form).Length == 5);
+                // Down again when the screen is rebuilt after logging out: that retry loads too.
+                TestEnv.WriteConfig("apiHeadURL", down);
+                Menu(form, "注销登录").PerformClick();
+                TestEnv.WriteConfig("apiHeadURL", TestEnv.Service.BaseUrl);
+                Button retry = form.Controls.OfType<Button>().Single();
+                Assert.Same(retry, form.GetChildAtPoint(new Point(retry.Left + 5, retry.Top + 5)));
+                retry.PerformClick();
                 Ui.Until(() => Buttons(form).Length == 5);
             }
         }
@@ -277,6 +300,14 @@ namespace Tests
             {
                 f.Show();
                 Ui.Pump();
+                TestEnv.WriteConfig("apiHeadURL", "http://127.0.0.1:" + TestEnv.FreePort());
+                Ui.Run(() => Tab(f, 2), Ui.Message("您确定要一键注册吗？", DialogResult.Cancel));
+                Button2 button = Page(f).Controls.OfType<Button2>().Single();
+                button.PerformClick();
+                Assert.True(button.Enabled);
+                Assert.Equal("一键注册", button.Text);
+                TestEnv.WriteConfig("apiHeadURL", TestEnv.Service.BaseUrl);
+                Tab(f, 0);
                 Ui.Run(() => Tab(f, 2), Ui.Message("您确定要一键注册吗？", DialogResult.OK), Ui.Message("注册成功！"));
                 string password = Registry.ReadValue("Password");
                 Assert.Equal(6, password.Length);
@@ -299,6 +330,8 @@ namespace Tests
                 f.Show();
                 Ui.Pump();
                 Assert.Equal("账户设置", f.Text);
+                Tab(f, 2);
+                Tab(f, 0);
                 Tab(f, 1);
                 Submit("OldPassWord", "bad", "NewPassWord", "p2")(f);
                 Assert.Equal("当前密码不正确", Error(f).Text);
@@ -343,6 +376,10 @@ namespace Tests
         [Fact]
         public void ChannelOpensFromHomeWithItsTabs()
         {
+            // Logged out, the tapped channel opens after the login.
+            TestEnv.Connect();
+            using (StartForm home = Home())
+                Ui.Run(() => Ui.Click(Buttons(home)[1]), Submit("U", "demo", "P", "1234"), f => { Assert.Equal("黄页", f.Text); f.Close(); });
             TestEnv.Connect("demo", "1234");
             using (StartForm home = Home())
                 Ui.Run(() => Ui.Click(Buttons(home)[0]), f =>
@@ -350,8 +387,12 @@ namespace Tests
                     TabControl tabs = f.Controls.OfType<TabControl>().Single();
                     Assert.Equal(new[] { "新闻", "搜索", "网页", "签到" }, tabs.TabPages.Cast<TabPage>().Select(t => t.Text));
                     Assert.Equal(0, tabs.SelectedIndex);
-                    Assert.Equal("国内", Rows(View<CList>(f))[0]);
+                    CList first = View<CList>(f);
+                    Assert.Equal("国内", Rows(first)[0]);
                     Ui.Run(() => tabs.SelectedIndex = 3, Ui.Message("签到成功，您已签到"));
+                    tabs.SelectedIndex = 0;
+                    Assert.True(first.IsDisposed);
+                    Assert.Equal("国内", Rows(View<CList>(f))[0]);
                     Menu(f, "返回首页").PerformClick();
                 });
             ZForm single = Open(2);
@@ -375,6 +416,7 @@ namespace Tests
                 Assert.Equal(new[] { "返回上级", "北京新闻", "全国铁路客运量创新高", "天津港吞吐量增长", "上海举办国际进口博览会", "杭州西湖游客增多", "显示更多>>" }, Rows(list));
                 Assert.Equal(new[] { "收藏", "下载", "原网页", "专题", "浏览" }, Menu(f, "菜单").MenuItems.Cast<MenuItem>().Select(m => m.Text));
                 Tap(list, "显示更多>>");
+                Ui.Field<ListBox2>(list, "Lb").SelectedIndex = 2;
                 Ui.Until(() => Rows(list).Length == 9);
                 Assert.Equal(new[] { "全国冬小麦长势良好", "上海新建三所学校", "天津新建滨海公园" }, Rows(list).Skip(6));
                 Tap(list, "返回上级");

@@ -49,6 +49,7 @@ namespace Tests
                 f.Show();
                 Assert.Equal(new[] { "新闻 - 删除", "黄页 - 删除", "阅读 - 删除", "帮助 - 删除", "体育 - 删除", "财经 - 添加", "娱乐 - 添加", "科技 - 添加", "显示更多>>" }, Rows(f));
                 Tap(f, "显示更多>>");
+                Ui.Field<ListBox2>(f, "Lb").SelectedIndex = 2;
                 Ui.Until(() => Rows(f).Length == 10);
                 Assert.Equal(new[] { "天气 - 添加", "音乐 - 添加" }, Rows(f).Skip(8));
                 Ui.Run(() => Tap(f, "音乐 - 添加"), Ui.Message("添加成功"));
@@ -92,7 +93,17 @@ namespace Tests
                 Ui.Run(() => Menu(home, "最新内容").PerformClick(), f =>
                 {
                     Assert.IsType<MainMyNew>(f);
-                    Assert.Equal(new[] { "专题：年终盘点", "全国铁路客运量创新高", "国际油价小幅下跌", "足球联赛收官", "天津港吞吐量增长", "显示更多>>" }, Rows(View<CList>(f)));
+                    CList list = View<CList>(f);
+                    Assert.Equal(new[] { "专题：年终盘点", "全国铁路客运量创新高", "国际油价小幅下跌", "足球联赛收官", "天津港吞吐量增长", "显示更多>>" }, Rows(list));
+                    // The next page fails to load; tapping the row again asks for that page.
+                    TestEnv.WriteConfig("apiHeadURL", "http://127.0.0.1:" + TestEnv.FreePort());
+                    Tap(list, "显示更多>>");
+                    ListBox2 lb = Ui.Field<ListBox2>(list, "Lb");
+                    Ui.Until(() => (string)lb.Items[5].Tag == "NAV");
+                    TestEnv.WriteConfig("apiHeadURL", TestEnv.Service.BaseUrl);
+                    Ui.Click(lb);
+                    Ui.Until(() => Rows(list).Length > 6);
+                    Assert.Equal("北京今冬首场雪", Rows(list)[5]);
                     f.Close();
                 });
         }
@@ -133,12 +144,25 @@ namespace Tests
         [Fact]
         public void SubscriptionManagementAddsAChannel()
         {
+            // Refused while logged out: the retry loads once logged in.
+            TestEnv.Connect();
+            using (ManageDZ f = new ManageDZ())
+            {
+                Button retry = null;
+                Ui.Run(() => { f.Show(); Ui.Until(() => (retry = Ui.Field<Panel>(View<ZIDManageNew>(f), "loadingPnl").Controls.OfType<Button>().Single()).Visible); }, Ui.Message("请先登录"));
+                NewUser();
+                retry.PerformClick();
+                Assert.Equal("财经 - 添加", Rows(View<ZIDManageNew>(f))[5]);
+            }
             NewUser();
             using (StartForm home = Home())
                 Ui.Run(() => Menu(home, "订阅管理").PerformClick(), f =>
                 {
                     Assert.Equal("订阅管理", f.Text);
                     ZIDManageNew panel = View<ZIDManageNew>(f);
+                    Tap(panel, "显示更多>>");
+                    Ui.Field<ListBox2>(panel, "Lb").SelectedIndex = 2;
+                    Assert.Equal(new[] { "天气 - 添加", "音乐 - 添加" }, Rows(panel).Skip(8));
                     Assert.Equal("财经 - 添加", Rows(panel)[5]);
                     Ui.Run(() => Tap(panel, "财经 - 添加"), Ui.Message("已添加：财经"));
                     Ui.Until(() => Rows(panel)[5] == "财经 - 删除");

@@ -159,6 +159,7 @@ namespace CalraRel
 
 							txtName.Location = new Point(marginLeft, lblName.Location.Y + marginTop);
 							txtName.Width = controlWidth;
+							txtName.Name = "U";
 							Controls.Add(txtName);
 
 							lblPassword.Text = "密 码:";
@@ -169,6 +170,7 @@ namespace CalraRel
 							txtPassword.Location = new Point(marginLeft, lblPassword.Location.Y + marginTop);
 							txtPassword.Width = controlWidth;
 							txtPassword.PasswordChar = '*';
+							txtPassword.Name = "P";
 							Controls.Add(txtPassword);
 
 							Point startPoint = txtPassword.Location;
@@ -177,6 +179,10 @@ namespace CalraRel
 							//登陆按钮
 							btnSubmit.Text = "登陆";
 							btnSubmit.Tag = "login";
+							btnSubmit.Location = new Point(marginLeft, y + marginTop);
+							btnSubmit.Width = controlWidth;
+							btnSubmit.Click += new EventHandler(btn_Click);
+							Controls.Add(btnSubmit);
 							break;
 						case 1:
 							lblTitle.Text = _apiFormInfo.Title;
@@ -394,7 +400,7 @@ namespace CalraRel
 			try
 			{
 				_apiFormInfo = null;
-				foreach (Control c in Controls)
+				foreach (Control c in new System.Collections.ArrayList(Controls))
 				{
 					if (c is ComboBox)
 					{

@@ -118,20 +118,20 @@ namespace CalraRel
 				{
 					components.Dispose();
 				}
+                DisposeAll();
 			}
-            // Runs whether or not disposing is true.
-            DisposeAll();
 			base.Dispose( disposing );
 		}
 
         private void DisposeAll()
         {
-            // Errors are swallowed, including when Load never ran and clist is still null.
+            // Errors are swallowed; clist is null when Load never ran.
             try
             {
                 actionItem = null;
 
-                clist.Dispose();
+                if (clist != null)
+                    clist.Dispose();
                 clist = null;
 
                 BackMI.Dispose();

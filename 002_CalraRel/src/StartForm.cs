@@ -241,6 +241,9 @@ namespace CalraRel
 
         private void retryBtn_Click(object sender, EventArgs e)
         {
+            if (invoker == null) {
+                invoker = new UISafeInvoker();
+            }
             retryBtn.Visible = false;
             StatusLb.Text = "正在载入频道清单……";
             Thread m_th = new Thread(GetZIDList);
@@ -333,20 +336,25 @@ namespace CalraRel
             this.Menu = this.mainMenu1;
             this.Name = "ZListForm";
             this.Text = DalnoVel.ConfigurationSettings.AppSettings["ZendenexName"].ToString() + " " + DalnoVel.ConfigurationSettings.AppSettings["VersionName"].ToString();
+            this.Deactivate -= new System.EventHandler(this.ZListForm_Deactivate);
             this.Deactivate += new System.EventHandler(this.ZListForm_Deactivate);
+            this.Activated -= new EventHandler(this.ZListForm_Activated);
             this.Activated += new EventHandler(this.ZListForm_Activated);
+            this.Closing -= new System.ComponentModel.CancelEventHandler(this.ZListForm_Closing);
             this.Closing += new System.ComponentModel.CancelEventHandler(this.ZListForm_Closing);
 
             RepeatLoadZIDList();
 
-            if (this._arg == "New") {
+            string arg = this._arg;
+            this._arg = "";
+            if (arg == "New") {
                 using (MainMyNew fm = new MainMyNew()) {
                     fm.Owner = this;
                     this.Text = fm.Text;
                     fm.ShowDialog();
                     this.Text = softName;
                 }
-            } else if (this._arg == "Login") {
+            } else if (arg == "Login") {
                 using (UserLoginForm fu = new UserLoginForm()) {
                     fu.Owner = this;
                     this.Text = fu.Text;
@@ -374,6 +382,7 @@ namespace CalraRel
                         Registry.WriteValue("LastNotifyID", this.GetLastNotifyID.ToString());
                     }
                 }
+                this.NotifyTxt = "";
             }
             ControlGetFocus();
         }
@@ -400,8 +409,8 @@ namespace CalraRel
                         this.retryBtn.Size = new System.Drawing.Size(152, 20);
                         this.retryBtn.Location = new Point(10, 25);
                         this.retryBtn.Text = "点此重新尝试连接网络";
-                        this.Controls.Add(this.StatusLb);
                         this.Controls.Add(this.retryBtn);
+                        this.Controls.Add(this.StatusLb);
                         this.retryBtn.Visible = true;
                         this.retryBtn.Click += new System.EventHandler(this.retryBtn_Click);
                         return;
@@ -434,14 +443,15 @@ namespace CalraRel
                                 }
                             } catch (Exception ex1) {
                                 string s1 = ex1.Message;
-                                //not server
-                                return;
+                                //not server: the button goes without its icon, tried again next load
                             }
                         }
 
                         AlphaImageButton smb = new AlphaImageButton();
 
-                        smb.BackgroundImage = AlphaImage.CreateFromFile(localFile);
+                        if (File.Exists(localFile)) {
+                            smb.BackgroundImage = AlphaImage.CreateFromFile(localFile);
+                        }
                         smb.ImgWidth = ItemWidth;
                         smb.Location = new System.Drawing.Point(itemX, itemY);
                         smb.Text = SFun.Left(yytZ.ZName, 8);
@@ -608,6 +618,7 @@ namespace CalraRel
             try {
                 this.loginStr = DalnoVel.Registry.ReadLoginStr();
                 this.index = SFun.GetQueryInt(((AlphaImageButton)sender).Tag) + 1;
+                ZIDList tapped = _zidLists[index - 1];  // 登录后首页重建，index回到1
                 if (this.loginStr == "") {
                     using (UserLoginForm fu = new UserLoginForm()) {
                         fu.Owner = this;
@@ -623,7 +634,7 @@ namespace CalraRel
                     ControlGetFocus();
                 }
                 if (this.loginStr != "") {
-                    using (ZForm fm = new ZForm(_zidLists[index - 1])) {
+                    using (ZForm fm = new ZForm(tapped)) {
                         fm.Owner = this;
                         fm.BackMenuText = "返回首页";
                         this.Text = fm.Text;

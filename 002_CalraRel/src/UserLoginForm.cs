@@ -251,7 +251,7 @@ namespace CalraRel
                     btn.Text = btn.Text.Replace("中...", "");
                     btn.Enabled = true;
                 }
-                catch (Exception) { }
+                catch (Exception) { this.lblError.Text = "网络故障，请重试"; }
             }
             // 用户注册
             else if (flag == "register")
@@ -281,7 +281,7 @@ namespace CalraRel
                     btn.Text = btn.Text.Replace("中...", "");
                     btn.Enabled = true;
                 }
-                catch (Exception) { }
+                catch (Exception) { this.lblError.Text = "网络故障，请重试"; }
             }
             // 编辑登陆名
             else if (flag == "editname")
@@ -306,7 +306,7 @@ namespace CalraRel
                     btn.Text = btn.Text.Replace("中...", "");
                     btn.Enabled = true;
                 }
-                catch (Exception) { }
+                catch (Exception) { this.lblError.Text = "网络错误，请重试"; }
             }
             // 编辑密码
             else if (flag == "editpassword")
@@ -335,7 +335,7 @@ namespace CalraRel
                     btn.Text = btn.Text.Replace("中...", "");
                     btn.Enabled = true;
                 }
-                catch (Exception) { }
+                catch (Exception) { this.lblError.Text = "网络错误，请重试"; }
             }
             else if (flag == "auto")
             {
@@ -365,7 +365,13 @@ namespace CalraRel
                         }
                     }
                 }
-                catch (Exception) { }
+                catch (Exception) { this.lblError.Text = "网络错误，请重试"; }
+            }
+            // 出错或失败后可以再次提交；成功后页面已重建的不再恢复
+            if (btn == this.btnSubmit)
+            {
+                btn.Text = btn.Text.Replace("中...", "");
+                btn.Enabled = true;
             }
         }
 
@@ -373,16 +379,16 @@ namespace CalraRel
         // 导航选中项更改时切换
         private void tabControlNav_SelectedChanage(object sender, EventArgs e)
         {
+            int i = this.index;     // 离开的页面
             this.index = ((TabControl)sender).SelectedIndex;
-            int i = this.index;
-            if (index > 0) i = index - 1;
             try
             {
                 if(this.tabControlNav.TabPages[i].Controls.Count>0)
                 {
                     this.tabControlNav.TabPages[i].SuspendLayout();
+                    System.Collections.ArrayList items = new System.Collections.ArrayList(this.tabControlNav.TabPages[i].Controls);
                     this.tabControlNav.TabPages[i].Controls.Clear();   // 清空页面
-                    foreach (Control item in this.tabControlNav.TabPages[this.index].Controls)
+                    foreach (Control item in items)
                     {
                         item.Dispose();
                     }
@@ -440,7 +446,6 @@ namespace CalraRel
             lblTitle = new Label();
             btnSubmit = new OpenNETCF.Windows.Forms.Button2();
             lblTitle.Location = new Point(marginRight, marginTop);      // 标题Labe位置
-            lblTitle.Width = this.controlWidth;
             lblError.Location = new Point(marginLeft, lblTitle.Location.Y + lblTitle.Height);
             lblError.Width = this.Width;
             lblError.ForeColor = System.Drawing.Color.Red;
@@ -473,6 +478,7 @@ namespace CalraRel
             lblPhone.Height = this.controlHeight;
             btnSubmit.Height = this.controlHeight;
             this.controlWidth = this.tabControlNav.Width - lblName.Width - marginRight;
+            lblTitle.Width = this.controlWidth;
 
             
             this.tabControlNav.TabPages[index].Controls.Add(lblTitle);   // 标题Label
@@ -758,7 +764,7 @@ namespace CalraRel
                             btnSubmit.Click += new EventHandler(this.btnLogin_Click);
                             btnSubmit.Width = this.Width - marginTop;
                             this.tabControlNav.TabPages[2].Controls.Add(this.btnSubmit);// 一键注册按钮
-                            this.FirstControlGetFocus(this.tabControlNav.TabPages[1]);
+                            this.FirstControlGetFocus(this.tabControlNav.TabPages[2]);
                         }
                         break;
                     default:
@@ -790,8 +796,9 @@ namespace CalraRel
                 if (this.tabControlNav.TabPages[this.index].Controls.Count > 0)
                 {
                     this.tabControlNav.TabPages[this.index].SuspendLayout();
+                    System.Collections.ArrayList items = new System.Collections.ArrayList(this.tabControlNav.TabPages[this.index].Controls);
                     this.tabControlNav.TabPages[this.index].Controls.Clear();   // 清空页面
-                    foreach (Control item in this.tabControlNav.TabPages[this.index].Controls)
+                    foreach (Control item in items)
                     {
                         item.Dispose();
                     }

@@ -201,11 +201,12 @@ namespace CalraRel
             try
             {
                 // sender carries the fetched ZIDListInfo. A false status shows ReturnCode and
-                // returns, leaving the loading panel visible.
+                // returns, offering the retry as a failed load does.
                 ZIDListInfo zidListInfo = (ZIDListInfo)sender;
                 if (!zidListInfo.statusInfo.Status)
                 {
-                    MessageBox.Show(zidListInfo.statusInfo.ReturnCode, "频道设置", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button2); return;
+                    MessageBox.Show(zidListInfo.statusInfo.ReturnCode, "频道设置", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button2);
+                    ErrorStatusLb(zidListInfo.statusInfo.ReturnCode, EventArgs.Empty); return;
                 }
                 // The bitmap only supplies a Graphics for measuring text, at the same Lb.Width -
                 // 20 used for wrapping.
@@ -224,7 +225,7 @@ namespace CalraRel
                 // channel rows stay contiguous.
                 if (Lb.Items.Count > 0 && Lb.SelectedIndex > 0 && Lb.Items[Lb.Items.Count - 1].Tag.ToString() == "LOADING")
                 {
-                    Lb.Items.RemoveAt(Lb.SelectedIndex);
+                    Lb.Items.RemoveAt(Lb.Items.Count - 1);
                 }
                 foreach (ZIDList zidList in zidListInfo.zidLists)
                 {

@@ -185,6 +185,7 @@ namespace CalraRel
                 if (!info.statusInfo.Status)
                 {
                     MessageBox.Show(info.statusInfo.ReturnCode, "频道设置", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button2);
+                    ErrorStatusLb(info.statusInfo.ReturnCode, EventArgs.Empty);
                     return;
                 }
 
@@ -202,7 +203,7 @@ namespace CalraRel
                 // page is appended, so that only one navigation row stays at the end of the list.
                 if (Lb.Items.Count > 0 && Lb.SelectedIndex > 0 && Lb.Items[Lb.Items.Count - 1].Tag.ToString() == "LOADING")
                 {
-                    Lb.Items.RemoveAt(Lb.SelectedIndex);
+                    Lb.Items.RemoveAt(Lb.Items.Count - 1);
                 }
 
                 foreach (ZIDList zidlist in info.zidLists)

@@ -265,7 +265,7 @@ namespace CalraRel.ZList
                             // Skips the "BACK" row at index 0 so the row index lines up with the
                             // stored items.
                             int selectedIndex = Lb.SelectedIndex;
-                            if (this._basiccata.HasBack)
+                            if (this._basiccata.HasBack || hasBack)
                             {
                                 selectedIndex--;
                             }
@@ -410,6 +410,8 @@ namespace CalraRel.ZList
                         else
                             Lb.Items[Lb.Items.Count - 1].Text = msgContent[0];
                         Lb.Items[Lb.Items.Count - 1].Tag = "NAV";
+                        if (totalPages > 0)
+                            CurPage--;
                     }
                 }
                 loadingPnl.StatusLb.Text = msg;
@@ -541,12 +543,11 @@ namespace CalraRel.ZList
 
                         if (Lb.Items.Count > 0)
                         {
-                            // Removes the placeholder row only when the selection is not the first
-                            // row. The selected row is the one removed, which assumes the user
-                            // tapped the trailing "LOADING" row.
+                            // Removes the trailing "LOADING" placeholder row, only when the selection
+                            // is not the first row.
                             if (Lb.SelectedIndex > 0 && Lb.Items[Lb.Items.Count - 1].Tag.ToString() == "LOADING")
                             {
-                                Lb.Items.RemoveAt(Lb.SelectedIndex);
+                                Lb.Items.RemoveAt(Lb.Items.Count - 1);
                             }
                         }
                         // Menu item 0 is the left softkey and item 1 is the action menu. Item 1 is
@@ -693,6 +694,8 @@ namespace CalraRel.ZList
             catch (System.Exception ex)
             {
                 string errorMsg = ex.Message;
+                Lb.EndUpdate();
+                ErrorStatusLb(errorMsg, EventArgs.Empty);
             }
         }
 
@@ -717,7 +720,8 @@ namespace CalraRel.ZList
                             Lb.Hide();
                             loadingPnl.Show();
                             _actionItem = backActionItem;
-                            cataParam = backActionItem.ActionParam;
+                            cataParam = GetActionParam(backActionItem);
+                            this._ClearLB = true;
 
 
                             Thread thread = new Thread(new ThreadStart(GetCataList));
@@ -926,7 +930,8 @@ namespace CalraRel.ZList
                                         Lb.Hide();
                                         loadingPnl.Show();
                                         _actionItem = backActionItem;
-                                        cataParam = backActionItem.ActionParam;
+                                        cataParam = GetActionParam(backActionItem);
+                                        this._ClearLB = true;
                                         Thread thread = new Thread(new ThreadStart(GetCataList));
 
                                         thread.Start();
@@ -1042,13 +1047,14 @@ namespace CalraRel.ZList
                                 if (Lb.Items[Lb.SelectedIndex].Tag.ToString() == "L")
                                 {
                                     int selectedIndex = Lb.SelectedIndex;
-                                    if (this._basiccata.HasBack)
+                                    if (this._basiccata.HasBack || hasBack)
                                     {
                                         selectedIndex--;
                                     }
                                     // A sub-category reuses the current action and changes only
-                                    // the parameters.
+                                    // the parameters, from its first page.
                                     cataParam = this._basiccata.lItems[selectedIndex].ActionParam;
+                                    this.CurPage = 1;
                                     this._ClearLB = true;
                                     Lb.Hide();
                                     loadingPnl.Show();
@@ -1143,6 +1149,7 @@ namespace CalraRel.ZList
                             hasBack = true;
                             listCount++;
                         }
+                        this.CurPage = 1;
                         this._ClearLB = true;
                         this.cataParam = GetActionParam(ai);
                         this._actionItem = ai;
@@ -1209,11 +1216,13 @@ namespace CalraRel.ZList
                                             if (!this._basiccata.HasBack)
                                             {
                                                 this.backActionItem = _actionItem;
-                                                this._actionItem = ai;
+                                                this._actionItem = ai1;
                                                 hasBack = true;
                                             }
+                                            this.CurPage = 1;
                                             this._ClearLB = true;
-                                            this.cataParam = GetActionParam(ai);
+                                            this.cataParam = GetActionParam(ai1);
+                                            this._actionItem = ai1;
                                             this.backTag = "List";
                                             Lb.Hide();
                                             loadingPnl.Show();
@@ -1223,7 +1232,7 @@ namespace CalraRel.ZList
                                             break;
                                         case "2":
                                         case "11":
-                                            using (ShowWeb sw = new ShowWeb(ai))
+                                            using (ShowWeb sw = new ShowWeb(ai1))
                                             {
                                                 sw.Owner = _flowForm;
                                                 sw.ShowDialog();
@@ -1231,7 +1240,7 @@ namespace CalraRel.ZList
                                             break;
                                         case "3":
                                             backTag = "list";
-                                            Search s1 = new Search(ai,_flowForm);
+                                            Search s1 = new Search(ai1,_flowForm);
                                             if (_flowForm.Controls.Count > 0)
                                             {
                                                 if (_flowForm.Controls[0] is TabControl)
@@ -1257,7 +1266,7 @@ namespace CalraRel.ZList
                                             s1.Show();
                                             break;
                                         case "4":
-                                            ActionResult ar1 = thirdPartyDataInterface.ReturnActionResult(ai.ZID, ai.ActionID, ai.SourceID, ai.ActionParam, null);
+                                            ActionResult ar1 = thirdPartyDataInterface.ReturnActionResult(ai1.ZID, ai1.ActionID, ai1.SourceID, ai1.ActionParam, null);
                                             if (ar1.statusInfo.Status)
                                             {
                                                 MessageBox.Show(ar1.statusInfo.ReturnCode, ConfigurationSettings.AppSettings["ZendenexName"].ToString(), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button2);
@@ -1273,7 +1282,7 @@ namespace CalraRel.ZList
                                             }
                                             break;
                                         case "10":
-                                            using (ShowHtml sh = new ShowHtml(ai.SourceID))
+                                            using (ShowHtml sh = new ShowHtml(ai1.SourceID))
                                             {
                                                 sh.Owner = _flowForm;
                                                 sh.ShowDialog();

@@ -169,7 +169,7 @@ namespace CalraRel.ZList
 
         /// <summary>
         /// Each tab page holds a stack of controls whose last entry is the visible one. Back
-        /// removes the top entry and shows the one below it. When only the root remains, Back
+        /// disposes the top entry and shows the one below it. When only the root remains, Back
         /// closes the form.
         /// </summary>
         private void MIBackMain_Click(object sender, EventArgs e)
@@ -180,9 +180,9 @@ namespace CalraRel.ZList
 
                 if (k > 1)
                 {
-                    // After removal, k - 2 is the new top. For example, with 3 controls, index 2
-                    // is removed and index 1 is shown.
-                    tabControl.TabPages[setindex].Controls.RemoveAt(k - 1);
+                    // Disposing the top entry removes it, and k - 2 is the new top. For example,
+                    // with 3 controls, index 2 is disposed and index 1 is shown.
+                    tabControl.TabPages[setindex].Controls[k - 1].Dispose();
 
                     tabControl.TabPages[setindex].Controls[k - 2].Show();
 
@@ -313,9 +313,10 @@ namespace CalraRel.ZList
                 {					
                     tabControl.TabPages[index].SuspendLayout();					
 					
+                    System.Collections.ArrayList views = new System.Collections.ArrayList(tabControl.TabPages[index].Controls);
                     tabControl.TabPages[index].Controls.Clear();
 
-                    foreach (System.Windows.Forms.Control ctrl in tabControl.TabPages[index].Controls)
+                    foreach (System.Windows.Forms.Control ctrl in views)
                     {
                         ctrl.Dispose();
                     }
@@ -405,8 +406,8 @@ namespace CalraRel.ZList
                         break;
 
                     // An extension action calls the server first. A null result shows nothing.
-                    // Returned sub-items choose which view to open by their own ActionType, but
-                    // every view is built from currentActionItem, not from the sub-item.
+                    // Returned sub-items choose which view to open by their own ActionType, and
+                    // each view is built from its sub-item.
                     case "4":   //扩展应用
                         ActionResult ar2 = api.ReturnActionResult
                                            (currentActionItem.ZID, currentActionItem.ActionID,
@@ -431,7 +432,7 @@ namespace CalraRel.ZList
                                 {
                                     case "1"://列表应用
                                         // 新增listApp
-                                        clist = new CList(currentActionItem,this);
+                                        clist = new CList(ai,this);
                                         this.tabControl.TabPages[zindex].Controls.Add(clist);
                                         clist.Width = this.Width;
                                         clist.Height = this.Height - marginTop;
@@ -447,7 +448,7 @@ namespace CalraRel.ZList
                                         break;
                                     case "2": //url应用
                                     case "11":
-                                        using (ShowWeb sw = new ShowWeb(currentActionItem))
+                                        using (ShowWeb sw = new ShowWeb(ai))
                                         {
                                             sw.Owner = this;
                                             sw.ShowDialog();
@@ -456,7 +457,7 @@ namespace CalraRel.ZList
                                         break;
                                     case "3":  //查询应用
 
-                                        search = new Search(currentActionItem,this);
+                                        search = new Search(ai,this);
 
                                         this.tabControl.TabPages[zindex].Controls.Add(search);
                                         search.Size = this.tabControl.TabPages[zindex].ClientSize;//tabControl高度
@@ -466,12 +467,12 @@ namespace CalraRel.ZList
 
                                         break;
 
-                                    // A nested extension item calls the server again with the same
+                                    // A nested extension item calls the server with its own
                                     // parameters and reports that call's status.
                                     case "4":  //同上，扩展应用
                                         ActionResult ar1 = api.ReturnActionResult
-                                                           (currentActionItem.ZID, currentActionItem.ActionID,
-                                                                   currentActionItem.SourceID, currentActionItem.ActionParam, null);
+                                                           (ai.ZID, ai.ActionID,
+                                                                   ai.SourceID, ai.ActionParam, null);
 
                                         if (ar1.statusInfo.Status)
                                         {
@@ -486,7 +487,7 @@ namespace CalraRel.ZList
 
                                         break;
                                     case "10":  //html
-                                        using (ShowHtml sw = new ShowHtml(currentActionItem.SourceID))
+                                        using (ShowHtml sw = new ShowHtml(ai.SourceID))
                                         {
                                             sw.Owner = this;
                                             sw.ShowDialog();
@@ -582,7 +583,7 @@ namespace CalraRel.ZList
                                 {
                                     case "1"://列表应用
                                         // 新增listApp
-                                        clist = new CList(currentActionItem,this);
+                                        clist = new CList(ai,this);
                                         this.Controls.Add(clist);
                                         clist.Width = this.Width;
                                         // This list takes the full form height, unlike the other
@@ -597,7 +598,7 @@ namespace CalraRel.ZList
                                         break;
                                     case "2": //url应用
                                     case "11":
-                                        using (ShowWeb sw = new ShowWeb(currentActionItem))
+                                        using (ShowWeb sw = new ShowWeb(ai))
                                         {
                                             sw.Owner = this;
                                             sw.ShowDialog();
@@ -605,7 +606,7 @@ namespace CalraRel.ZList
 
                                         break;
                                     case "3":  //查询应用
-                                        search = new Search(currentActionItem,this);
+                                        search = new Search(ai,this);
 
                                         this.Controls.Add(search);
                                         search.Width = this.Width;
@@ -618,8 +619,8 @@ namespace CalraRel.ZList
 
                                     case "4":  //同上，扩展应用
                                         ActionResult ar1 = api.ReturnActionResult
-                                                           (currentActionItem.ZID, currentActionItem.ActionID,
-                                                                   currentActionItem.SourceID, currentActionItem.ActionParam, null);
+                                                           (ai.ZID, ai.ActionID,
+                                                                   ai.SourceID, ai.ActionParam, null);
 
                                         if (ar1.statusInfo.Status)
                                         {
@@ -634,7 +635,7 @@ namespace CalraRel.ZList
 
                                         break;
                                     case "10":  //html
-                                        using (ShowHtml sw = new ShowHtml(currentActionItem.SourceID))
+                                        using (ShowHtml sw = new ShowHtml(ai.SourceID))
                                         {
                                             sw.Owner = this;
                                             sw.ShowDialog();
@@ -704,9 +705,11 @@ namespace CalraRel.ZList
                 components.Dispose();
             }
 
-            // DisposeAll runs on both disposing paths, so it must cope with being reached from
-            // either one.
-            DisposeAll();
+            // DisposeAll releases the form's own controls, so it runs once, when disposing.
+            if (disposing && !IsDisposed)
+            {
+                DisposeAll();
+            }
 
             base.Dispose(disposing);
         }
