@@ -72,7 +72,7 @@ namespace DalnoVel
             string fullUrl = url;
             try
             {
-                string str = "";
+                string postBody = "";
                 // URLs over 500 characters send their query as a POST body instead. For example, a
                 // 600-character URL ending in "?a=1&b=2" is posted to the part before "?" with the
                 // body "&a=1&b=2".
@@ -81,13 +81,13 @@ namespace DalnoVel
                     int index = url.LastIndexOf("?");
                     if (index > -1)
                     {
-                        str = url.Substring(index + 1);
+                        postBody = url.Substring(index + 1);
                         url = url.Substring(0, index);
                         // The body always starts with "&" unless it is empty, so "a=1" is sent as
                         // "&a=1".
-                        if (!str.StartsWith("&") && (str != ""))
+                        if (!postBody.StartsWith("&") && (postBody != ""))
                         {
-                            str = "&" + str;
+                            postBody = "&" + postBody;
                         }
                     }
                 }
@@ -105,9 +105,9 @@ namespace DalnoVel
                 httpWebRequest.Timeout = 60000;
                 // A non-empty body switches the request to a form POST; otherwise it stays a plain
                 // GET.
-                if (str != "")
+                if (postBody != "")
                 {
-                    byte[] bytes = Encoding.UTF8.GetBytes(str);
+                    byte[] bytes = Encoding.UTF8.GetBytes(postBody);
                     httpWebRequest.ContentType = @"application/x-www-form-urlencoded" ;
                     httpWebRequest.Method = @"POST" ;
                     httpWebRequest.ContentLength = bytes.Length;
@@ -121,54 +121,52 @@ namespace DalnoVel
                     // received.
                     if ((response.Headers["Content-Encoding"] != null) && (response.Headers["Content-Encoding"] == "gzip"))
                     {
-                        ICSharpCode.SharpZipLib.GZip.GZipInputStream stream2 = new ICSharpCode.SharpZipLib.GZip.GZipInputStream(response.GetResponseStream());
-                        if (stream2 != null)
+                        ICSharpCode.SharpZipLib.GZip.GZipInputStream gzipStream = new ICSharpCode.SharpZipLib.GZip.GZipInputStream(response.GetResponseStream());
+                        if (gzipStream != null)
                         {
-                            MemoryStream stream3 = new MemoryStream();
+                            MemoryStream received = new MemoryStream();
                             int size = 0x800;
                             byte[] buffer = new byte[0x800];
                             while (true)
                             {
-                                size = stream2.Read(buffer, 0, size);
+                                size = gzipStream.Read(buffer, 0, size);
                                 // Read returning zero or less means the decompressed stream has
                                 // ended.
                                 if (size <= 0)
                                 {
                                     break;
                                 }
-                                stream3.Write(buffer, 0, size);
+                                received.Write(buffer, 0, size);
                             }
-                            this._webBytes = new byte[stream3.Length];
-                            stream3.Position = 0L;
-                            stream3.Read(this._webBytes, 0, this._webBytes.Length);
-                            stream3.Close();
+                            this._webBytes = new byte[received.Length];
+                            received.Position = 0L;
+                            received.Read(this._webBytes, 0, this._webBytes.Length);
+                            received.Close();
                             this._isOK = true;
                         }
-                        stream2.Close();
+                        gzipStream.Close();
                     }
                     else
                     {
                         using (Stream stream = response.GetResponseStream())
                         {
-                            using (MemoryStream stream3 = new MemoryStream())
+                            using (MemoryStream received = new MemoryStream())
                             {
-                                byte[] buffer2 = new byte[0x800];
-                                int num2 = 0;
+                                byte[] buffer = new byte[0x800];
                                 int sourceBytes = 0;
                                 do
                                 {
-                                    sourceBytes = stream.Read(buffer2, 0, 0x800);
+                                    sourceBytes = stream.Read(buffer, 0, 0x800);
                                     if (sourceBytes > 0)
                                     {
-                                        stream3.Write(buffer2, 0, sourceBytes);
+                                        received.Write(buffer, 0, sourceBytes);
                                     }
-                                    num2 += sourceBytes;
                                 }
                                 while (sourceBytes != 0);
-                                this._webBytes = new byte[stream3.Length];
-                                stream3.Position = 0L;
-                                stream3.Read(this._webBytes, 0, this._webBytes.Length);
-                                stream3.Close();
+                                this._webBytes = new byte[received.Length];
+                                received.Position = 0L;
+                                received.Read(this._webBytes, 0, this._webBytes.Length);
+                                received.Close();
                                 this._isOK = true;
                             }
                             stream.Close();
@@ -230,19 +228,19 @@ namespace DalnoVel
         {
             try
             {
-                string str = "--";
-                string str2 = "\r\n";
+                string dashes = "--";
+                string newLine = "\r\n";
                 // The boundary comes from the current tick count in hex, so it changes with every
                 // request.
-                string str3 = "----------" + DateTime.Now.Ticks.ToString("x");
-                Stream stream = new MemoryStream();
-                string str4 = str + str3 + str2;
+                string boundary = "----------" + DateTime.Now.Ticks.ToString("x");
+                Stream body = new MemoryStream();
+                string boundaryLine = dashes + boundary + newLine;
                 // This separator goes before every part: CRLF, "--", the boundary, then CRLF.
-                byte[] buffer = Encoding.ASCII.GetBytes(str2 + str4);
-                string format = "Content-Disposition: form-data; name=\"{0}\";\r\n\r\n{1}";
-                string s = "Content-Disposition: form-data; name=\"{0}\";filename=\"{1}\"\r\nContent-Type: application/octet-stream\r\n\r\n";
+                byte[] separator = Encoding.ASCII.GetBytes(newLine + boundaryLine);
+                string fieldFormat = "Content-Disposition: form-data; name=\"{0}\";\r\n\r\n{1}";
+                string fileHeaderFormat = "Content-Disposition: form-data; name=\"{0}\";filename=\"{1}\"\r\nContent-Type: application/octet-stream\r\n\r\n";
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-                request.ContentType = ("multipart/form-data; boundary=" + str3);
+                request.ContentType = ("multipart/form-data; boundary=" + boundary);
                 request.Headers.Add("Accept-Encoding", "gzip");
                 request.Accept = @"*/*" ;
                 request.UserAgent = @"Mozilla/4.0 (compatible; MSIE 6.0; WINCE PPC CalraRel)" ;
@@ -262,22 +260,22 @@ namespace DalnoVel
                 // piece. A single pair with no "&" yields no fields.
                 if (postParam.IndexOf('&') != -1)
                 {
-                    string[] strArray = postParam.Split(new char[] { '&' });
-                    if (strArray.Length > 1)
+                    string[] pairs = postParam.Split(new char[] { '&' });
+                    if (pairs.Length > 1)
                     {
-                        foreach (string str6 in strArray)
+                        foreach (string pair in pairs)
                         {
-                            if (str6.IndexOf('=') != -1)
+                            if (pair.IndexOf('=') != -1)
                             {
-                                string[] strArray2 = str6.Split(new char[] { '=' });
+                                string[] keyValue = pair.Split(new char[] { '=' });
                                 // Pieces without exactly one "=" are skipped. Values are unescaped
                                 // before being written as UTF-8.
-                                if (strArray2.Length == 2)
+                                if (keyValue.Length == 2)
                                 {
-                                    stream.Write(buffer, 0, buffer.Length);
-                                    string str7 = string.Format(format, strArray2[0], Uri.UnescapeDataString(strArray2[1]));
-                                    byte[] bytes = Encoding.UTF8.GetBytes(str7);
-                                    stream.Write(bytes, 0, bytes.Length);
+                                    body.Write(separator, 0, separator.Length);
+                                    string field = string.Format(fieldFormat, keyValue[0], Uri.UnescapeDataString(keyValue[1]));
+                                    byte[] bytes = Encoding.UTF8.GetBytes(field);
+                                    body.Write(bytes, 0, bytes.Length);
                                 }
                             }
                         }
@@ -285,63 +283,63 @@ namespace DalnoVel
                 }
                 for (int i = 0; i < files.Length; i++)
                 {
-                    stream.Write(buffer, 0, buffer.Length);
+                    body.Write(separator, 0, separator.Length);
                     // File parts are named file0, file1, and so on in array order, and the
                     // filename is the path exactly as passed.
-                    string str8 = string.Format(s, "file" + i, files[i]);
-                    byte[] buffer3 = Encoding.UTF8.GetBytes(str8);
-                    stream.Write(buffer3, 0, buffer3.Length);
-                    FileStream stream2 = new FileStream(files[i], FileMode.Open, FileAccess.Read);
-                    byte[] buffer4 = new byte[0x800];
-                    int num3 = 0;
-                    while ((num3 = stream2.Read(buffer4, 0, buffer4.Length)) != 0)
+                    string fileHeader = string.Format(fileHeaderFormat, "file" + i, files[i]);
+                    byte[] fileHeaderBytes = Encoding.UTF8.GetBytes(fileHeader);
+                    body.Write(fileHeaderBytes, 0, fileHeaderBytes.Length);
+                    FileStream fileStream = new FileStream(files[i], FileMode.Open, FileAccess.Read);
+                    byte[] fileBuffer = new byte[0x800];
+                    int read = 0;
+                    while ((read = fileStream.Read(fileBuffer, 0, fileBuffer.Length)) != 0)
                     {
-                        stream.Write(buffer4, 0, num3);
+                        body.Write(fileBuffer, 0, read);
                     }
-                    stream2.Close();
+                    fileStream.Close();
                 }
                 // The closing delimiter follows the last part: CRLF, "--", the boundary, "--", CRLF.
-                byte[] buffer5 = Encoding.ASCII.GetBytes(str2 + str + str3 + str + str2);
+                byte[] closing = Encoding.ASCII.GetBytes(newLine + dashes + boundary + dashes + newLine);
                 // The length is the body built so far plus the closing separator, which matches
                 // the two writes below.
-                request.ContentLength = stream.Length + buffer5.Length;
+                request.ContentLength = body.Length + closing.Length;
                 Stream requestStream = request.GetRequestStream();
-                stream.Position = 0L;
-                byte[] buffer6 = new byte[stream.Length];
-                stream.Read(buffer6, 0, buffer6.Length);
-                stream.Close();
-                requestStream.Write(buffer6, 0, buffer6.Length);
-                requestStream.Write(buffer5, 0, buffer5.Length);
+                body.Position = 0L;
+                byte[] bodyBytes = new byte[body.Length];
+                body.Read(bodyBytes, 0, bodyBytes.Length);
+                body.Close();
+                requestStream.Write(bodyBytes, 0, bodyBytes.Length);
+                requestStream.Write(closing, 0, closing.Length);
                 requestStream.Close();
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
                     // A gzip answer is unpacked; any other is read as received.
-                    Stream stream3 = response.GetResponseStream();
+                    Stream responseStream = response.GetResponseStream();
                     if ((response.Headers["Content-Encoding"] != null) && (response.Headers["Content-Encoding"] == "gzip"))
                     {
-                        stream3 = new ICSharpCode.SharpZipLib.GZip.GZipInputStream(stream3);
+                        responseStream = new ICSharpCode.SharpZipLib.GZip.GZipInputStream(responseStream);
                     }
-                    if (stream3 != null)
+                    if (responseStream != null)
                     {
-                        MemoryStream stream4 = new MemoryStream();
+                        MemoryStream received = new MemoryStream();
                         int size = 0x800;
-                        byte[] buffer7 = new byte[0x800];
+                        byte[] buffer = new byte[0x800];
                         while (true)
                         {
-                            size = stream3.Read(buffer7, 0, size);
+                            size = responseStream.Read(buffer, 0, size);
                             if (size <= 0)
                             {
                                 break;
                             }
-                            stream4.Write(buffer7, 0, size);
+                            received.Write(buffer, 0, size);
                         }
-                        this._webBytes = new byte[stream4.Length];
-                        stream4.Position = 0L;
-                        stream4.Read(this._webBytes, 0, this._webBytes.Length);
-                        stream4.Close();
+                        this._webBytes = new byte[received.Length];
+                        received.Position = 0L;
+                        received.Read(this._webBytes, 0, this._webBytes.Length);
+                        received.Close();
                         this._isOK = true;
                     }
-                    stream3.Close();
+                    responseStream.Close();
                     response.Close();
                 }
                 request.Abort();
