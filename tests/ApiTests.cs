@@ -104,8 +104,8 @@ namespace Tests
             Assert.Equal(new[] { "keyword", "region", "city", "sort", "tip" }, form.ApiFormShowList.Select(f => f.ID));
             Assert.Equal("city", form.ApiFormShowList[1].AttachCataID);
             Assert.Equal(2, form.ApiFormShowList[3].apiSelectItems.Count);
-            Assert.Equal(new[] { "北京", "天津" }, api.ReturntCataLog(1, "search", "city", "n", "").Select(i => i.Text));
-            Assert.Equal(4, api.ReturntCataLog(1, "search", "city", "", "").Count);
+            Assert.Equal(new[] { "北京", "天津" }, api.ReturnCataLog(1, "search", "city", "n", "").Select(i => i.Text));
+            Assert.Equal(4, api.ReturnCataLog(1, "search", "city", "", "").Count);
         }
 
         [Fact]

@@ -161,21 +161,21 @@ namespace DalnoVel
                     // An empty or stale cache falls through to the network request below.
                     if (string.IsNullOrEmpty(cacheContent) == false)
                     {
-                        Content MyA = new Content();
-                        return MyA.GetZIDList(cacheContent);
+                        Content content = new Content();
+                        return content.GetZIDList(cacheContent);
                     }
                 }
 
                 using (WebIF myClient = new WebIF(APIStr))
                 {
 
-                    Content MyA = new Content();
-                    ZIDListInfo thisApp = MyA.GetZIDList(myClient.Webstring);
+                    Content content = new Content();
+                    ZIDListInfo zidListInfo = content.GetZIDList(myClient.Webstring);
 
                     // Only a result that parsed to non-null is cached, so bad responses are not
                     // replayed. If CacheFile is empty or cannot be written, the write fails
                     // quietly and the fetched result is still returned.
-                    if (thisApp != null)
+                    if (zidListInfo != null)
                     {
                         try
                         {
@@ -184,12 +184,11 @@ namespace DalnoVel
                             fout.Flush();
                             fout.Close();
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            ex.Message.ToString();
                         }
                     }
-                    return thisApp;
+                    return zidListInfo;
                 }
             }
             catch (Exception)
@@ -207,8 +206,8 @@ namespace DalnoVel
                 string APIStr = apiURL + "/content/ZIDList.xml?OrgSort=1&GetAll=" + getAll + "&CurrentPage=" + CurrentPage + AddParam;
                 using (WebIF myClient = new WebIF(APIStr))
                 {
-                    Content MyA = new Content();
-                    return MyA.GetZIDList(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetZIDList(myClient.Webstring);
                 }
             }
             catch (Exception)
@@ -223,8 +222,8 @@ namespace DalnoVel
                 string APIStr = apiURL + "/content/List.xml?ZID=" + ZID + "&ActionID=" + actionID + cataParam + "&CurrentPage=" + currPage + AddParam;
                 using (WebIF myClient = new WebIF(APIStr))
                 {
-                    Content MyA = new Content();
-                    return MyA.GetContentList(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetContentList(myClient.Webstring);
                 }
             }
             catch (Exception)
@@ -241,8 +240,8 @@ namespace DalnoVel
             string APIStr = apiURL + "/action/Result.xml?ZID=" + zid + "&ActionID=" + actionID + actionParam + "&SourceID=" + sourceID + AddParam;
             using (WebIF myClient = new WebIF(APIStr))
             {
-                Content MyA = new Content();
-                return MyA.GetResult(myClient.Webstring);
+                Content content = new Content();
+                return content.GetResult(myClient.Webstring);
             }
         }
         /// <summary>
@@ -287,8 +286,8 @@ namespace DalnoVel
                 }
                 if (string.IsNullOrEmpty(Webstring) == false)
                 {
-                    Content MyA = new Content();
-                    myActionResult = MyA.GetActionResult(Webstring);
+                    Content content = new Content();
+                    myActionResult = content.GetActionResult(Webstring);
                 }
 
                 return myActionResult;
@@ -306,8 +305,8 @@ namespace DalnoVel
                 string APIStr = apiURL + "/Action/Show.xml?ZID=" + ZID + "&ActionID=" + actionID + "&SourceID=" + sourceID + actionParam + AddParam;
                 using (WebIF myClient = new WebIF(APIStr))
                 {
-                    Content MyA = new Content();
-                    return MyA.GetAPIForm(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetAPIForm(myClient.Webstring);
                 }
             }
             catch (Exception)
@@ -315,15 +314,15 @@ namespace DalnoVel
                 return null;
             }
         }
-        public List<ApiSelectItem> ReturntCataLog(int zid, string actionID, string cataLogID, string cataValue, string sourceID)
+        public List<ApiSelectItem> ReturnCataLog(int zid, string actionID, string cataLogID, string cataValue, string sourceID)
         {
             try
             {
                 string APIStr = apiURL + "/action/Catalog.xml?ZID=" + zid + "&ActionID=" + actionID + "&CataLogID=" + cataLogID + "&CataValue=" + cataValue + "&SourceID=" + sourceID + AddParam;
                 using (WebIF myClient = new WebIF(APIStr))
                 {
-                    Content MyA = new Content();
-                    return MyA.GetCataLog(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetCataLog(myClient.Webstring);
                 }
             }
             catch (Exception)
@@ -341,8 +340,8 @@ namespace DalnoVel
                 string APIStr = apiURL + "/content/Show.xml?ZID=" + ZID + "&ActionID=" + actionID + "&Refresh=" + refresh + "&PageSize=99999999&Nav=" + nav + "&NoOptimize=" + noOptimize + "&SourceID=" + sourceID + "&PicWidth=" + PicWidth + actionParam + AddParam;
                 using (WebIF myClient = new WebIF(APIStr))
                 {
-                    Content MyA = new Content();
-                    return MyA.GetContentShow(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetContentShow(myClient.Webstring);
                 }
             }
             catch (Exception)
@@ -362,8 +361,8 @@ namespace DalnoVel
                 using (WebIF myClient = new WebIF(APIStr))
                 {
 
-                    Content MyA = new Content();
-                    return MyA.GetContentShow(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetContentShow(myClient.Webstring);
 
 
                 }
@@ -387,8 +386,8 @@ namespace DalnoVel
                 using (WebIF myClient = new WebIF(APIStr))
                 {
 
-                    Content MyA = new Content();
-                    return MyA.GetResult(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetResult(myClient.Webstring);
 
                 }
             }
@@ -404,8 +403,8 @@ namespace DalnoVel
                 string APIStr = apiURL + "/passport/UserNameEdit.xml?" + param + AddParam;
                 using (WebIF myClient = new WebIF(APIStr))
                 {
-                    Content MyA = new Content();
-                    return MyA.GetLoginStatus(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetLoginStatus(myClient.Webstring);
                 }
             }
             catch (Exception)
@@ -421,8 +420,8 @@ namespace DalnoVel
                 using (WebIF myClient = new WebIF(APIStr))
                 {
 
-                    Content MyA = new Content();
-                    return MyA.GetLoginStatus(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetLoginStatus(myClient.Webstring);
 
                 }
             }
@@ -439,8 +438,8 @@ namespace DalnoVel
                 string APIStr = apiURL + "/passport/UserReg.xml?" + param + AddParam;
                 using (WebIF myClient = new WebIF(APIStr))
                 {
-                    Content MyA = new Content();
-                    return MyA.GetLoginStatus(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetLoginStatus(myClient.Webstring);
                 }
             }
             catch (Exception)
@@ -455,8 +454,8 @@ namespace DalnoVel
                 string APIStr = apiURL + "/passport/UserRegAuto.xml?DevName=" + DevName + AddParam;
                 using (WebIF myClient = new WebIF(APIStr))
                 {
-                    Content MyA = new Content();
-                    return MyA.GetAutoRegStatus(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetAutoRegStatus(myClient.Webstring);
                 }
             }
             catch (Exception)
@@ -475,8 +474,8 @@ namespace DalnoVel
                 string APIStr = apiURL + "/utility/Notify.xml?PageSize=1&LastID=" + LastID + AddParam;
                 using (WebIF myClient = new WebIF(APIStr))
                 {
-                    Content MyA = new Content();
-                    return MyA.GetNotifyInfo(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetNotifyInfo(myClient.Webstring);
                 }
             }
             catch (Exception)
@@ -491,8 +490,8 @@ namespace DalnoVel
                 string APIStr = apiURL + "/content/ZIDDEL.xml?ZID=" + ZID + AddParam;
                 using (WebIF myClient = new WebIF(APIStr))
                 {
-                    Content MyA = new Content();
-                    return MyA.GetResult(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetResult(myClient.Webstring);
                 }
             }
             catch (Exception)
@@ -508,8 +507,8 @@ namespace DalnoVel
                 string APIStr = apiURL + "/content/ZIDADD.xml?ZID=" + ZID + "&BeforeZID=" + beforeZID + "&afterZID=" + afterZID + AddParam;
                 using (WebIF myClient = new WebIF(APIStr))
                 {
-                    Content MyA = new Content();
-                    return MyA.GetResult(myClient.Webstring);
+                    Content content = new Content();
+                    return content.GetResult(myClient.Webstring);
                 }
             }
             catch (Exception)

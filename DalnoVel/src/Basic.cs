@@ -30,7 +30,7 @@ namespace DalnoVel
 
                     // Status, ReturnCode, ErrorDetailCode and Version must all be present; a
                     // missing one throws and lands in the catch.
-                    status.Status = xnl[0]["Status"].InnerText == "1" ? true : false;
+                    status.Status = xnl[0]["Status"].InnerText == "1";
                     status.ReturnCode = xnl[0]["ReturnCode"].InnerText;
                     status.ErrorDetailCode = xnl[0]["ErrorDetailCode"].InnerText;
                     // A non-numeric Version throws a FormatException, which also turns the whole

@@ -215,7 +215,7 @@ namespace DalnoVel
         {
             try
             {
-                List<LItem> LibList = new List<LItem>();
+                List<LItem> childList = new List<LItem>();
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
                 doc.LoadXml(rssXMLStr);
@@ -231,15 +231,15 @@ namespace DalnoVel
                         XmlNodeList cataxnlCataChild = cataListChild.GetElementsByTagName("LItem");
                         foreach (XmlNode xn in cataxnlCataChild)
                         {
-                            LItem YHelpItem = new LItem();
-                            YHelpItem.CataName = (xn["CataName"] == null) ? "" : xn["CataName"].InnerText;
-                            YHelpItem.CataID = (xn["CataID"] == null) ? 0 : Convert.ToInt32(xn["CataID"].InnerText);
-                            LibList.Add(YHelpItem);
+                            LItem childItem = new LItem();
+                            childItem.CataName = (xn["CataName"] == null) ? "" : xn["CataName"].InnerText;
+                            childItem.CataID = (xn["CataID"] == null) ? 0 : Convert.ToInt32(xn["CataID"].InnerText);
+                            childList.Add(childItem);
                         }
                     }
 
                 }
-                return LibList;
+                return childList;
             }
             catch (Exception)
             {
@@ -254,7 +254,7 @@ namespace DalnoVel
         {
             try
             {
-                List<ApiSelectItem> apim = new List<ApiSelectItem>();
+                List<ApiSelectItem> items = new List<ApiSelectItem>();
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
                 doc.LoadXml(strXML);
@@ -269,16 +269,16 @@ namespace DalnoVel
                         XmlNodeList xnl = Zendenex.GetElementsByTagName("Item");
                         foreach (XmlNode xn in xnl)
                         {
-                            ApiSelectItem api = new ApiSelectItem();
+                            ApiSelectItem item = new ApiSelectItem();
                             // Text and Value are required; a missing one throws and the whole list
                             // comes back null.
-                            api.Text = xn["Text"].InnerText;
-                            api.Value = xn["Value"].InnerText;
-                            apim.Add(api);
+                            item.Text = xn["Text"].InnerText;
+                            item.Value = xn["Value"].InnerText;
+                            items.Add(item);
                         }
                     }
                 }
-                return apim;
+                return items;
             }
             catch (Exception)
             {
@@ -343,10 +343,8 @@ namespace DalnoVel
                 }
                 return apiFormInfo;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // The message is captured but not used; the caller only sees null.
-                string str = ex.Message;
                 return null;
             }
         }
@@ -494,11 +492,11 @@ namespace DalnoVel
                         XmlNodeList xnl = Zendenex.GetElementsByTagName("Item");
                         foreach (XmlNode xn in xnl)
                         {
-                            ApiOptionList graph = new ApiOptionList();
-                            graph.optionID = xn["OptionID"] == null ? "" : xn["OptionID"].InnerText;
-                            graph.optionName = xn["OptionName"] == null ? "" : xn["OptionName"].InnerText;
-                            graph.optionDescription = xn["OptionDescription"] == null ? "" : xn["OptionDescription"].InnerText;
-                            apiOptionList.Add(graph);
+                            ApiOptionList option = new ApiOptionList();
+                            option.optionID = xn["OptionID"] == null ? "" : xn["OptionID"].InnerText;
+                            option.optionName = xn["OptionName"] == null ? "" : xn["OptionName"].InnerText;
+                            option.optionDescription = xn["OptionDescription"] == null ? "" : xn["OptionDescription"].InnerText;
+                            apiOptionList.Add(option);
                         }
                         // The list is assigned only when an Items element exists; otherwise
                         // ApiOptionLists keeps the constructor's value.
@@ -639,34 +637,34 @@ namespace DalnoVel
         {
             // Created before the try so a failure still returns an object; callers must check
             // Status rather than null.
-            AutoRegStatusInfo autoRegStatusInfoInfo = new AutoRegStatusInfo();
+            AutoRegStatusInfo autoRegStatusInfo = new AutoRegStatusInfo();
             try
             {
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
                 doc.LoadXml(xmlStr);
-                autoRegStatusInfoInfo.Status = (new Basic()).APIStatus(doc);
-                if (autoRegStatusInfoInfo.Status.Status)
+                autoRegStatusInfo.Status = (new Basic()).APIStatus(doc);
+                if (autoRegStatusInfo.Status.Status)
                 {
                     System.Xml.XmlElement Zendenex = doc.DocumentElement;
                     if ((Zendenex != null) && (Zendenex.GetElementsByTagName("UserName").Count > 0))
                     {
-                        autoRegStatusInfoInfo.UserName = Zendenex["UserName"].InnerText;
+                        autoRegStatusInfo.UserName = Zendenex["UserName"].InnerText;
                     }
                     if ((Zendenex != null) && (Zendenex.GetElementsByTagName("PassWord").Count > 0))
                     {
-                        autoRegStatusInfoInfo.PassWord = Zendenex["PassWord"].InnerText;
+                        autoRegStatusInfo.PassWord = Zendenex["PassWord"].InnerText;
                     }
                     if ((Zendenex != null) && (Zendenex.GetElementsByTagName("LoginStr").Count > 0))
                     {
-                        autoRegStatusInfoInfo.LoginStr = Zendenex["LoginStr"].InnerText;
+                        autoRegStatusInfo.LoginStr = Zendenex["LoginStr"].InnerText;
                     }
                 }
             }
             catch (Exception)
             {
             }
-            return autoRegStatusInfoInfo;
+            return autoRegStatusInfo;
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace DalnoVel
             byte[] result = md5.ComputeHash(sor, 0, sor.Length);
             md5.Clear();
             md5.Dispose();
-            return EncodeBase64(result); ;
+            return EncodeBase64(result);
         }
         /// <summary>
         /// 将字符串改成Base64

@@ -3,7 +3,7 @@ namespace DalnoVel
     /// <summary>
     /// SCount is a string and must be parsed before any arithmetic.
     /// </summary>
-    public class HtmlSearchaInfo
+    public class HtmlSearchInfo
     {
         private string  stxt=string.Empty;
         private string scount=string.Empty ;

@@ -12,9 +12,7 @@ namespace DalnoVel
         {
             if (s == null)
                 return 0;
-            int i = 0;
-            i = int.Parse(s.ToString());
-            return i;
+            return int.Parse(s.ToString());
         }
         /// <summary>
         /// 长整型转换

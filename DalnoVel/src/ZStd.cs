@@ -66,7 +66,7 @@ namespace DalnoVel
     /// Members are numbered from 0 in declared order, so reordering or inserting shifts every later
     /// value.
     /// </summary>
-    public enum Ablility
+    public enum Ability
     {
         New,
         Hot,

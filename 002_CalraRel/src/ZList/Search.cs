@@ -58,7 +58,7 @@ namespace CalraRel.ZList
             {
                 if (item.ID == comboBox.Name)
                 {
-                    List<ApiSelectItem> items = new API().ReturntCataLog(_actionItem.ZID, _actionItem.ActionID, item.CataLogID, param[1], _actionItem.SourceID);
+                    List<ApiSelectItem> items = new API().ReturnCataLog(_actionItem.ZID, _actionItem.ActionID, item.CataLogID, param[1], _actionItem.SourceID);
                     formPanel.SetCatalog(comboBox, items ?? new List<ApiSelectItem>(), param[2]);
                 }
             }
