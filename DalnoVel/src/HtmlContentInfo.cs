@@ -6,7 +6,7 @@ namespace DalnoVel
         private string txt = string.Empty;
         private string url=string.Empty;
         private string imgURL=string.Empty;
-        private int nvid=0;
+        private int navID=0;
         private string foreCOLOR = string.Empty;
         private string bgCOLOR = string.Empty;
         private bool strong=false;
@@ -42,8 +42,8 @@ namespace DalnoVel
         /// </summary>
         public int NAVID
         {
-            get { return nvid; }
-            set { nvid = value; }
+            get { return navID; }
+            set { navID = value; }
         }
         public string FORECOLOR
         {
