@@ -93,7 +93,7 @@ namespace Tests
                 try
                 {
                     // The program's own single-instance check, asked from here, finds the first start.
-                    Type manager = typeof(StartForm).Assembly.GetType("CalraRel.AppExcutionManager");
+                    Type manager = typeof(StartForm).Assembly.GetType("CalraRel.AppExecutionManager");
                     Ui.Until(() =>
                     {
                         using (IDisposable m = (IDisposable)Activator.CreateInstance(manager, "CalraRel"))

@@ -70,7 +70,7 @@ namespace CalraRel
         /// The list is built on Load, not in the constructor. Its size and ItemHeight are set after
         /// it is added and before CList.Load fills it.
         /// </summary>
-        private void MainOption_Load(object sender, System.EventArgs e)
+        private void MainMyNew_Load(object sender, System.EventArgs e)
         {
             clist = new CList(actionItem, this);
             this.Controls.Add(clist);
@@ -102,7 +102,7 @@ namespace CalraRel
             this.Menu = this.mainMenu1;
             this.Name = "MainOption";
             this.Text = DalnoVel.ConfigurationSettings.AppSettings["DzNewName"].ToString();
-            this.Load += new System.EventHandler(this.MainOption_Load);
+            this.Load += new System.EventHandler(this.MainMyNew_Load);
 
             this.ResumeLayout(false);
         }

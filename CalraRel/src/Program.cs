@@ -11,7 +11,7 @@ namespace CalraRel
         [STAThread]
         static void Main(string[] args)
         {
-            using (AppExcutionManager manager = new AppExcutionManager("CalraRel"))
+            using (AppExecutionManager manager = new AppExecutionManager("CalraRel"))
             {
                 if (!manager.IsFirstInstance)
                 {

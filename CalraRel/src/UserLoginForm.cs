@@ -106,7 +106,7 @@ namespace CalraRel
             this.tabControlNav.Name = "tabControlNav";
             this.tabControlNav.SelectedIndex = 0;
             this.tabControlNav.Width = this.ClientSize.Width;
-            this.tabControlNav.SelectedIndexChanged += new EventHandler(this.tabControlNav_SelectedChanage);
+            this.tabControlNav.SelectedIndexChanged += new EventHandler(this.tabControlNav_SelectedIndexChanged);
             this.tabControlNav.Font = new Font("宋体", 9F, FontStyle.Regular);
             this.tabControlNav.Height = this.Height - SFun.GetStringHeight(this.Width, "s", this.tabControlNav.Font) * 2;
             this.tabControlNav.TabIndex = 1;
@@ -377,7 +377,7 @@ namespace CalraRel
 
         private int index;
         // 导航选中项更改时切换
-        private void tabControlNav_SelectedChanage(object sender, EventArgs e)
+        private void tabControlNav_SelectedIndexChanged(object sender, EventArgs e)
         {
             int i = this.index;     // 离开的页面
             this.index = ((TabControl)sender).SelectedIndex;
@@ -396,9 +396,8 @@ namespace CalraRel
                 }
                 this.SetTab(index);
             }
-            catch(Exception ex)
+            catch (Exception)
             {
-                string err = ex.Message;
             }
             
         }
@@ -652,7 +651,7 @@ namespace CalraRel
                         txtName.Tag = "U";
                         txtName.Width = controlWidth;
                         this.tabControlNav.TabPages[0].Controls.Add(this.txtName);  // 姓名输入框
-                        // Lable
+                        // Label
                         lblPassword.Text = "密 码:";
                         lblPassword.Location = new Point(5, txtName.Location.Y + marginTop + txtName.Height);
                         this.tabControlNav.TabPages[0].Controls.Add(this.lblPassword);  // Password
@@ -683,7 +682,7 @@ namespace CalraRel
                         txtName.Tag = "UserName";
                         txtName.Width = controlWidth;
                         this.tabControlNav.TabPages[1].Controls.Add(this.txtName);  // 姓名输入框
-                        // Lable
+                        // Label
                         lblPassword.Text = "密 码:";
                         lblPassword.Location = new Point(5, txtName.Location.Y + marginTop + txtName.Height);
                         this.tabControlNav.TabPages[1].Controls.Add(this.lblPassword);  // Password

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace CalraRel
 {
     // 应用程序第一次/多次运行类
-    class AppExcutionManager : IDisposable
+    class AppExecutionManager : IDisposable
     {
         // API: 创建/打开事件并返回事件句柄
         [DllImport("Coredll.dll", EntryPoint = "CreateEvent", SetLastError = true)]
@@ -26,7 +26,7 @@ namespace CalraRel
         private bool _isFirstInstance;
 
         // 构造函数
-        public AppExcutionManager(string appName)
+        public AppExecutionManager(string appName)
         {
             // 创建/打开事件，并返回事件句柄
             _eventHandle = CreateEvent(IntPtr.Zero, true, false, appName + "Event");
