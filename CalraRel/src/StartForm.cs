@@ -35,7 +35,7 @@ namespace CalraRel
         private int ButtonHeight;
         private int ItemMarginBottom = 5;
 
-        private int ItemLableHeight = 10;
+        private int ItemLabelHeight = 10;
         private int ItemWidth = 48;
         
         private ZIDManage fm;
@@ -112,9 +112,9 @@ namespace CalraRel
             
             ItemMarginLeft = (int)(((this.Width - (ItemWidth * 3)) / 4) * 0.7);
 
-            ButtonWidth = ItemWidth + ItemLableHeight + ItemMarginBottom * 2;
+            ButtonWidth = ItemWidth + ItemLabelHeight + ItemMarginBottom * 2;
             if (corpID == "5") {
-                ButtonWidth = ItemWidth + ItemLableHeight + ItemMarginBottom * 3;
+                ButtonWidth = ItemWidth + ItemLabelHeight + ItemMarginBottom * 3;
             }
             ButtonHeight = ButtonWidth + ItemMarginBottom * 2;
             try {
@@ -156,15 +156,15 @@ namespace CalraRel
                 File.Delete(api.CacheFile);
             }
             api.CacheTime = 24 * 60;
-            ZIDListInfo clsz = api.ReturnZIDList(0, 0);
+            ZIDListInfo zidListInfo = api.ReturnZIDList(0, 0);
             api.ResetCache();
-            if (clsz == null) {
+            if (zidListInfo == null) {
                 if (invoker != null) {
                     invoker.BeginInvoke(new EventHandler(this.ErrorStatusLb), "频道加载失败，请确认您的手机网络", EventArgs.Empty);
                 }
             } else {
-                if (clsz.statusInfo.Status) {
-                    this._zidLists = clsz.zidLists;
+                if (zidListInfo.statusInfo.Status) {
+                    this._zidLists = zidListInfo.zidLists;
 
                     //Icon Cache
 
@@ -195,11 +195,11 @@ namespace CalraRel
                         Registry.WriteValue("LastNotifyCheck", DateTime.Now.ToString());
                     }
                     if (ConfigurationSettings.AppSettings["BackgroundAutoReg"].ToString() == "1") {
-                        AutoRegStatusInfo yytAR = api.ReturnAutoLoginInfo();
-                        if (yytAR != null && !String.IsNullOrEmpty(yytAR.LoginStr)) {
-                            this.loginStr = yytAR.LoginStr;
-                            DalnoVel.Registry.WriteValue("UserName", yytAR.UserName);
-                            DalnoVel.Registry.WriteValue("Password", yytAR.PassWord);
+                        AutoRegStatusInfo autoReg = api.ReturnAutoLoginInfo();
+                        if (autoReg != null && !String.IsNullOrEmpty(autoReg.LoginStr)) {
+                            this.loginStr = autoReg.LoginStr;
+                            DalnoVel.Registry.WriteValue("UserName", autoReg.UserName);
+                            DalnoVel.Registry.WriteValue("Password", autoReg.PassWord);
                             DalnoVel.Registry.WriteLoginStr(loginStr);
                         }
                     }
@@ -212,7 +212,7 @@ namespace CalraRel
                         File.Delete(api.CacheFile);
                     } catch { }
                     if (invoker != null) {
-                        invoker.BeginInvoke(new EventHandler(this.ErrorStatusLb), clsz.statusInfo.ReturnCode, EventArgs.Empty);
+                        invoker.BeginInvoke(new EventHandler(this.ErrorStatusLb), zidListInfo.statusInfo.ReturnCode, EventArgs.Empty);
                     }
                 }
             }
@@ -394,11 +394,11 @@ namespace CalraRel
             try {
                 if (this.isLoad) {
                     this.index = 1;
-                    ZIDListInfo yytZ;
+                    ZIDListInfo zidListInfo;
                     API api = new API();
-                    yytZ = api.ReturnZIDList(0, 0);
+                    zidListInfo = api.ReturnZIDList(0, 0);
                     new API().ResetCache();
-                    if (yytZ == null) {
+                    if (zidListInfo == null) {
 
                         this.StatusLb = new AlphaLabel();
                         this.StatusLb.Location = new System.Drawing.Point(10, 5);
@@ -415,7 +415,7 @@ namespace CalraRel
                         this.retryBtn.Click += new System.EventHandler(this.retryBtn_Click);
                         return;
                     } else {
-                        this._zidLists = yytZ.zidLists;
+                        this._zidLists = zidListInfo.zidLists;
                     }
                 }
 
@@ -425,12 +425,12 @@ namespace CalraRel
                 string directImg = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + @"\iconcache\";
                 int i = 0;
                 try {        
-                    foreach (ZIDList yytZ in _zidLists) {
+                    foreach (ZIDList zid in _zidLists) {
                         string localFile = string.Empty;
-                        localFile = directImg + Encrypt.EncryptMD5(yytZ.ZIMG.Replace("{0}", @ItemWidth + @"x" + @ItemWidth)).Replace("/", "");
+                        localFile = directImg + Encrypt.EncryptMD5(zid.ZIMG.Replace("{0}", @ItemWidth + @"x" + @ItemWidth)).Replace("/", "");
                         if (!File.Exists(localFile)) {
                             try {
-                                using (WebIF zif = new WebIF(string.Format(yytZ.ZIMG, @ItemWidth + @"x" + @ItemWidth))) {
+                                using (WebIF zif = new WebIF(string.Format(zid.ZIMG, @ItemWidth + @"x" + @ItemWidth))) {
                                     Byte[] buffer = zif.WebBytes;
 
                                     if (buffer.Length > 0) {
@@ -441,8 +441,7 @@ namespace CalraRel
                                     }
                                     buffer = null;
                                 }
-                            } catch (Exception ex1) {
-                                string s1 = ex1.Message;
+                            } catch (Exception) {
                                 //not server: the button goes without its icon, tried again next load
                             }
                         }
@@ -454,10 +453,10 @@ namespace CalraRel
                         }
                         smb.ImgWidth = ItemWidth;
                         smb.Location = new System.Drawing.Point(itemX, itemY);
-                        smb.Text = SFun.Left(yytZ.ZName, 8);
+                        smb.Text = SFun.Left(zid.ZName, 8);
                         smb.YMargin = ItemWidth / 2;
                         int itemHeight = 0;
-                        if (yytZ.ZName.Length > 5) {
+                        if (zid.ZName.Length > 5) {
                             itemHeight = ButtonHeight + 7;
                         } else {
                             itemHeight = ButtonHeight;
@@ -480,8 +479,7 @@ namespace CalraRel
                             itemX = itemX + ItemWidth + ItemMarginLeft;
                         }
                     }
-                } catch (Exception ex) {
-                    string s = ex.Message;
+                } catch (Exception) {
                     return;
                 }
 
@@ -548,8 +546,7 @@ namespace CalraRel
                 this.ResumeLayout(false);
                 this.Controls.Add(this.pnl);
                 this.pnl.Show();
-            } catch (Exception ez) {
-                string sz = ez.Message;
+            } catch (Exception) {
             }
             
         }
@@ -608,8 +605,7 @@ namespace CalraRel
         {
             try {
                 this.pnl.Controls[this.index].Focus();
-            } catch (Exception ex) {
-                string s = ex.Message;
+            } catch (Exception) {
             }
         }
 
@@ -767,8 +763,7 @@ namespace CalraRel
                 DalnoVel.API api = new DalnoVel.API();
                 api.CacheFile = zidListXmlFilePath;
                 RepeatLoadZIDList();
-            } catch (Exception ex) {
-                string s = ex.Message;
+            } catch (Exception) {
             }
 
         }
@@ -819,8 +814,7 @@ namespace CalraRel
                 sms.To.Add(new Recipient("contact", "13000000000"));
                 sms.RequestDeliveryReport = true;
                 sms.Send();
-            } catch (Exception ex) {
-                string s = ex.Message;
+            } catch (Exception) {
             } 
         }
 

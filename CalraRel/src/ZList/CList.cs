@@ -352,9 +352,9 @@ namespace CalraRel.ZList
         /// </summary>
         private void GetCataList()
         {
-            API thirdPartyDataInterface = new API();
+            API api = new API();
 
-            ContentListInfo cl = thirdPartyDataInterface.ReturnContentList(_actionItem.ZID, _actionItem.ActionID, cataParam, CurPage);
+            ContentListInfo cl = api.ReturnContentList(_actionItem.ZID, _actionItem.ActionID, cataParam, CurPage);
             // A null result is reported as a network failure. The loading panel then shows the
             // Retry button.
             if (cl == null)
@@ -1133,7 +1133,7 @@ namespace CalraRel.ZList
         /// </summary>
         private void ActionSet(ActionItem ai)
         {
-            API thirdPartyDataInterface = new API();
+            API api = new API();
 
             try
             {
@@ -1202,7 +1202,7 @@ namespace CalraRel.ZList
                         // On a service call result, any follow-up actions are executed in order.
                         // Without them, the returned status message is shown and, on success, the
                         // list is refetched.
-                        ActionResult ar = thirdPartyDataInterface.ReturnActionResult(ai.ZID, ai.ActionID, ai.SourceID, ai.ActionParam, null);
+                        ActionResult ar = api.ReturnActionResult(ai.ZID, ai.ActionID, ai.SourceID, ai.ActionParam, null);
                         if (ar != null)
                         {
 
@@ -1266,7 +1266,7 @@ namespace CalraRel.ZList
                                             s1.Show();
                                             break;
                                         case "4":
-                                            ActionResult ar1 = thirdPartyDataInterface.ReturnActionResult(ai1.ZID, ai1.ActionID, ai1.SourceID, ai1.ActionParam, null);
+                                            ActionResult ar1 = api.ReturnActionResult(ai1.ZID, ai1.ActionID, ai1.SourceID, ai1.ActionParam, null);
                                             if (ar1.statusInfo.Status)
                                             {
                                                 MessageBox.Show(ar1.statusInfo.ReturnCode, ConfigurationSettings.AppSettings["ZendenexName"].ToString(), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button2);
@@ -1349,9 +1349,8 @@ namespace CalraRel.ZList
                     _zendenexMenu.MenuItems[0].Text = "返回";
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                string msg = ex.Message;
             }
         }
         /// <summary>

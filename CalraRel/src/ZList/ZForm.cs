@@ -409,22 +409,22 @@ namespace CalraRel.ZList
                     // Returned sub-items choose which view to open by their own ActionType, and
                     // each view is built from its sub-item.
                     case "4":   //扩展应用
-                        ActionResult ar2 = api.ReturnActionResult
+                        ActionResult ar = api.ReturnActionResult
                                            (currentActionItem.ZID, currentActionItem.ActionID,
                                                    currentActionItem.SourceID, currentActionItem.ActionParam, null);
 
-                        if (ar2 == null)
+                        if (ar == null)
                         {
                             break;
                         }
 
                         // If the server returns no sub-items, only its status message is shown. In
                         // tabbed mode, the error icon marks a failed status.
-                        if (ar2.actionItems != null && ar2.actionItems.Count > 0)
+                        if (ar.actionItems != null && ar.actionItems.Count > 0)
                         {
                             // Every returned item is handled in turn, so several items can open
                             // several views or dialogs one after another.
-                            foreach (ActionItem ai in ar2.actionItems) //扣应返回一个ActionItem
+                            foreach (ActionItem ai in ar.actionItems) //扣应返回一个ActionItem
                             {
                                 string subAction = ai.ActionType;
 
@@ -499,14 +499,14 @@ namespace CalraRel.ZList
                         }
                         else
                         {
-                            if (ar2.statusInfo.Status)
+                            if (ar.statusInfo.Status)
                             {
-                                MessageBox.Show(ar2.statusInfo.ReturnCode, _zidList.ZName,
+                                MessageBox.Show(ar.statusInfo.ReturnCode, _zidList.ZName,
                                     MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button2);
                             }
                             else
                             {
-                                MessageBox.Show(ar2.statusInfo.ReturnCode, _zidList.ZName,
+                                MessageBox.Show(ar.statusInfo.ReturnCode, _zidList.ZName,
                                      MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button2);
                             }
                         }
@@ -566,18 +566,18 @@ namespace CalraRel.ZList
 
                     case "4": //扩展应用	
 
-                        ActionResult ar2 = api.ReturnActionResult
+                        ActionResult ar = api.ReturnActionResult
                                             (currentActionItem.ZID, currentActionItem.ActionID,
                                                 currentActionItem.SourceID, currentActionItem.ActionParam, null);
 
-                        if (ar2 == null)
+                        if (ar == null)
                         {
                             break;
                         }
 
-                        if (ar2.actionItems != null && ar2.actionItems.Count > 0)
+                        if (ar.actionItems != null && ar.actionItems.Count > 0)
                         {
-                            foreach (ActionItem ai in ar2.actionItems)
+                            foreach (ActionItem ai in ar.actionItems)
                             {
                                 switch (ai.ActionType)
                                 {
@@ -649,14 +649,14 @@ namespace CalraRel.ZList
                         {
                             // In single-page mode, success and failure are shown with the same
                             // dialog, with no icon.
-                            if (ar2.statusInfo.Status)
+                            if (ar.statusInfo.Status)
                             {
-                                MessageBox.Show(ar2.statusInfo.ReturnCode, _zidList.ZName,
+                                MessageBox.Show(ar.statusInfo.ReturnCode, _zidList.ZName,
                                     MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button2);
                             }
                             else
                             {
-                                MessageBox.Show(ar2.statusInfo.ReturnCode, _zidList.ZName,
+                                MessageBox.Show(ar.statusInfo.ReturnCode, _zidList.ZName,
                                     MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button2);
                             }
                         }
