@@ -27,7 +27,7 @@ namespace DalnoVel
             }
             catch
             {
-                return (long)0;
+                return 0;
             }
         }
         /// <summary>
