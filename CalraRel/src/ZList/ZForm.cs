@@ -768,7 +768,7 @@ namespace CalraRel.ZList
             else
             {
                 this.tabControl.Height = this.Height -
-                        (int)(SFun.GetStringHeight(this.Width, "s", this.tabControl.Font) * 2);
+                        SFun.GetStringHeight(this.Width, "s", this.tabControl.Font) * 2;
             }
 
             this.tabControl.SelectedIndexChanged += new System.EventHandler(this.tabControl_SelectedIndexChanged);
