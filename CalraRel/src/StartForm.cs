@@ -250,7 +250,7 @@ namespace CalraRel
             m_th.Start();
         }
         #endregion
-        #region 再屏蔽OnPaint之后
+        #region 首页界面
         
         protected override void OnPaint(PaintEventArgs e)
         {
