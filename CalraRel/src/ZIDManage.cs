@@ -182,14 +182,14 @@ namespace CalraRel
         {
             try
             {
-                string strParam = (string)sender;
+                string msg = (string)sender;
 
                 if (Lb.Items.Count > 0 && Lb.SelectedIndex > 0 && Lb.Items[Lb.Items.Count - 1].Tag.ToString() == "LOADING")//则是在加载更多频道的情况下
                 {
-                    Lb.Items[Lb.Items.Count - 1].Text = strParam;
+                    Lb.Items[Lb.Items.Count - 1].Text = msg;
                     Lb.Items[Lb.Items.Count - 1].Tag = "NAV";
                 }
-                loadingPnl.StatusLb.Text = strParam;
+                loadingPnl.StatusLb.Text = msg;
                 loadingPnl.RetryBtn.Visible = true;
             }
             catch (Exception)
@@ -231,11 +231,11 @@ namespace CalraRel
                 {
                     _zidListInfo.zidLists.Add(zidList);
                     ListItem Item = new ListItem();
-                    string strParam = string.Empty;
+                    string rowText = string.Empty;
                     // When corpID is "0", each label gets an action suffix chosen from IsSelected.
-                    if (corpID != "0") { strParam = zidList.ZName; } else { if (zidList.IsSelected) strParam = zidList.ZName + " - 删除"; else strParam = zidList.ZName + " - 添加"; }
+                    if (corpID != "0") { rowText = zidList.ZName; } else { if (zidList.IsSelected) rowText = zidList.ZName + " - 删除"; else rowText = zidList.ZName + " - 添加"; }
 
-                    List<string> strLines = SFun.GetStringLine(Graphics.FromImage(map), Lb.Font, Lb.Width - 20, strParam);
+                    List<string> strLines = SFun.GetStringLine(Graphics.FromImage(map), Lb.Font, Lb.Width - 20, rowText);
                     // Only the first line is followed by "\n"; later lines are joined with nothing
                     // between. Lines "a", "b", "c" become "a\nbc".
                     if (strLines.Count > 1)

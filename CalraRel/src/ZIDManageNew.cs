@@ -212,27 +212,27 @@ namespace CalraRel
 
                     OpenNETCF.Windows.Forms.ListItem li = new OpenNETCF.Windows.Forms.ListItem();
 
-                    string strTemp = string.Empty;
+                    string rowText = string.Empty;
                     if (zidlist.IsSelected)
                     {
-                        strTemp = zidlist.ZName +" - 删除";
+                        rowText = zidlist.ZName +" - 删除";
                     }
-                    else { strTemp = zidlist.ZName + " - 添加"; }
+                    else { rowText = zidlist.ZName + " - 添加"; }
                     // The text is measured with a scratch bitmap 20 pixels narrower than the list,
                     // leaving room for the icon. Extra lines are joined after the first line
                     // break.
-                    List<string> temp_str = SFun.GetStringLine(Graphics.FromImage(TempPic), Lb.Font, Lb.Width - 20, strTemp);
-                    if (temp_str.Count > 1)
+                    List<string> strLines = SFun.GetStringLine(Graphics.FromImage(TempPic), Lb.Font, Lb.Width - 20, rowText);
+                    if (strLines.Count > 1)
                     {
-                        li.Text = temp_str[0] + "\n";
-                        for (int i = 1; i < temp_str.Count; i++)
+                        li.Text = strLines[0] + "\n";
+                        for (int i = 1; i < strLines.Count; i++)
                         {
-                            li.Text += temp_str[i];
+                            li.Text += strLines[i];
                         }
                     }
                     else
                     {
-                        li.Text = temp_str[0];
+                        li.Text = strLines[0];
                     }
 
                     li.Tag = "L";
